@@ -1,0 +1,27 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Project_Indexer
+{
+    /// <summary>
+    /// Interaction logic for About.xaml
+    /// </summary>
+    public partial class About : Window
+    {
+        public About()
+        {
+            InitializeComponent();
+        }
+
+        private void Window_Initialized(object sender, EventArgs e)
+        {
+            AssemblyInfo ai = new AssemblyInfo();
+            lblName.Content = ai.Title;
+            lblVersion.Content = "Version " + ai.AssemblyVersion;
+            lblCopyright.Content = ai.Copyright;
+            lblCompany.Content = ai.Company;
+            txtBlockDesc.Text = ai.Description;
+        }
+    }
+}
