@@ -1,7 +1,3 @@
-using ExcelConnector;
-using ExcelConnector.Interface;
-using GoogleClass;
-using ODOTPW;
 using Project_Indexer.Classes;
 using System;
 using System.Collections.Generic;
@@ -26,21 +22,21 @@ namespace Project_Indexer
     public static class MyGlobals
     {
         /// <summary>
-        /// Kept as object so Excel is reached late-bound, without a compile-time interop type.
+        /// Kept as dynamic so Excel is reached late-bound, without a compile-time interop type.
         /// </summary>
-        public static object xlWorkBook; //current Excel Document
-        public static object xlApp; //current Excel Application instantiation - used when not interacting with excel through its interface1
+        public static dynamic xlWorkBook; //current Excel Document
+        public static dynamic xlApp; //current Excel Application instantiation - used when not interacting with excel through its interface1
         /// <summary>
         /// Missing.Value is what COM calls take for an optional argument that is left out, unlike a
         /// real null.
         /// </summary>
         public static Object misValue = System.Reflection.Missing.Value; //initialize comparable value to 'null'
-        public static Object objMS2;
+        public static dynamic objMS2;
         public static bool isExcelInstalled = false; //true when Excel was sensed and initialized
         public static string linkedWBName; //if the Excel instance was accessed through the net interface, this will have the workbook name contained
         public static bool isPWInitialized; //true when PW Environment has been initialized within the application
         public static bool isPWLogedIn; //true when PW user has been authenticated
-        public static object gbl_App;
+        public static dynamic gbl_App;
         public static string googleVersion = "1";
         public static string googleTrackingID = "UA-000000000-0";
         public static string googleAppStandard = "RegionLink";

@@ -14,7 +14,6 @@ using Microsoft.Win32;
 using Project_Indexer.Classes;
 using Project_Indexer.Properties;
 using ODOTPWWrappers;
-using Indexer;
 using Microsoft.CSharp.RuntimeBinder;
 
 /// <summary>
@@ -55,6 +54,39 @@ namespace Project_Indexer {
             /// </summary>
             [DllImport("Api-ms-win-core-com-l1-1-0.dll")]
             public static extern int CoRegisterMessageFilter(IMessageFilter lpMessageFilter, out IMessageFilter lplpMessageFilter);
+        }
+
+        /// <summary>
+        /// Every incoming call is handled (SERVERCALL_ISHANDLED).
+        /// </summary>
+        public int HandleInComingCall(int dwCallType, IntPtr hTaskCaller, int dwTickCount, IntPtr lpInterfaceInfo) {
+            return 0;
+        }
+
+        /// <summary>
+        /// A call the busy server rejected as "retry later" (SERVERCALL_RETRYLATER) is retried at
+        /// once; any other rejection is cancelled.
+        /// </summary>
+        public int RetryRejectedCall(IntPtr hTaskCallee, int dwTickCount, int dwRejectType) {
+            if (dwRejectType == 2) {
+                return 99;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Messages that arrive while a call is pending get their default processing
+        /// (PENDINGMSG_WAITDEFPROCESS).
+        /// </summary>
+        public int MessagePending(IntPtr hTaskCallee, int dwTickCount, int dwPendingType) {
+            return 2;
+        }
+
+        /// <summary>
+        /// The Windows Forms message filter lets every message through.
+        /// </summary>
+        public bool PreFilterMessage(ref Message m) {
+            return false;
         }
         #endregion
     }

@@ -100,7 +100,7 @@ namespace Project_Indexer
                     // becomes "dir\book.xlsx" by dropping the drive.
                     // "\\server\share\dir\book.xlsx" becomes "dir\book.xlsx" by dropping the
                     // server and share. A path shorter than 3 characters throws here.
-                    if (localExcelPath.Substring(2, 1) == ":")//if the excel path is a traditional path
+                    if (localExcelPath.Substring(1, 1) == ":")//if the excel path is a traditional path
                     {
                         filecheck = localExcelPath.Substring(3, localExcelPath.Length - 3);
                     }
@@ -179,9 +179,9 @@ namespace Project_Indexer
                             // finalzipPath.
                             if (MyGlobals.zipADDED)
                             {
-                                // Null means every indexed file was found. A non-null list names
-                                // the files that were missing.
-                                if (missFiles != null)
+                                // An empty list means every indexed file was found. Otherwise it
+                                // names the files that were missing.
+                                if (missFiles.Count > 0)
                                 {
                                     string printfilelist = string.Join(", ", missFiles);
                                     System.Windows.MessageBox.Show("ZIP file created and saved to " + MyGlobals.finalzipPath + " folder." + Environment.NewLine + "The following files listed in the Index were not found." + Environment.NewLine + printfilelist);
@@ -193,7 +193,7 @@ namespace Project_Indexer
                             }
                             else
                             {
-                                if (missFiles != null)
+                                if (missFiles.Count > 0)
                                 {
                                     string printfilelist = string.Join(", ", missFiles);
                                     System.Windows.MessageBox.Show("Unable to add zip file to Projectwise. Make sure a zip file with the same name does not already exist in projectwise. Zip file can be found here," + Environment.NewLine + MyGlobals.zipPath + Environment.NewLine + "The following files listed in the Index were not found." + Environment.NewLine + printfilelist);
@@ -212,16 +212,14 @@ namespace Project_Indexer
                             List<string> missFiles = Methods.createZIP(filesForZip, dialogvalue[1], dialogvalue[9], dialogvalue[4]);
 
 
-                            if (missFiles != null)
+                            if (missFiles.Count > 0)
                             {
                                 string printfilelist = string.Join(", ", missFiles);
                                 System.Windows.MessageBox.Show("ZIP file created and saved to " + MyGlobals.finalzipPath + " folder." + Environment.NewLine + "The following files listed in the Index were not found." + Environment.NewLine + printfilelist);
                             }
                             else
                             {
-                                // Unlike the other success messages, this one names a fixed
-                                // project folder rather than MyGlobals.finalzipPath.
-                                System.Windows.MessageBox.Show("ZIP file created and saved to the projects /ProjAdmin/PlanPackage folder.");
+                                System.Windows.MessageBox.Show("ZIP file created and saved to " + MyGlobals.finalzipPath + " folder.");
                             }
                         }
                     }
@@ -362,7 +360,7 @@ namespace Project_Indexer
                             }
                             else if (extension == ".GPK")
                             {
-                                MyGlobals.SurveyList.Add(new Survey(tempName, "FieldBook", ""));
+                                MyGlobals.SurveyList.Add(new Survey(tempName, "Fieldbook", ""));
                             }
                             //Basemap files
                             else if (upperFile.Contains("\\BASEMAPS\\"))
@@ -614,13 +612,9 @@ namespace Project_Indexer
 
                                     //Get the files display name
                                     string tempName = temppath2.Substring(dialogvalue[1].Length, temppath2.Length - dialogvalue[1].Length);
-                                    // Unlike the DGN loop, this passes the "path~index" entry
-                                    // rather than the local path.
-                                    string comment = Methods.getComments(install);
+                                    string comment = Methods.getComments(tempPath);
                                     //Get a list of all the models contained in the file
                                     List<string> listdwgmodels = Methods.getModels(tempPath);
-                                    // Models are read from the local path even though the comment
-                                    // above was read from the tagged entry.
                                     foreach (string dgnmodel in listdwgmodels)
                                     {
                                         string[] tempmodel = dgnmodel.Split('~');
@@ -758,7 +752,7 @@ namespace Project_Indexer
                         bool isExappOpen;
                         // Same way of trimming the drive or server and share as used for zipping.
                         // It builds the name matched against open workbooks.
-                        if (localPath.Substring(2, 1) == ":")
+                        if (localPath.Substring(1, 1) == ":")
                         {
                             filecheck = localPath.Substring(3, localPath.Length - 3);
                         }
@@ -799,7 +793,7 @@ namespace Project_Indexer
                     {
                         string filecheck = "";
                         bool isExappOpen;
-                        if (dialogvalue[4].Substring(2, 1) == ":")
+                        if (dialogvalue[4].Substring(1, 1) == ":")
                         {
                             filecheck = dialogvalue[4].Substring(3, dialogvalue[4].Length - 3);
                         }

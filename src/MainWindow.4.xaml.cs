@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Data;
-using CADDReports;
-using Excel = Microsoft.Office.Interop.Excel;
 using ODOTPWWrappers;
 using System.Net.Http;
 using System.Threading.Tasks;

@@ -17,10 +17,8 @@ using excelConnector;
 
 namespace Project_Indexer
 {
-    public class Methods
+    public partial class Methods
     {
-        [DllImport("User32", EntryPoint = "ShowWindow")]
-        private static extern int ShowWindow(IntPtr hwnd, int nCmdShow);
         public static string[] getFiles(string PIDDir)
         {
             string[] dirList = Directory.GetDirectories(PIDDir, "*", SearchOption.TopDirectoryOnly);

@@ -5,8 +5,6 @@ using System.Runtime.InteropServices;
 using ODOTPWWrappers;
 using System.Net.Http;
 using Newtonsoft.Json;
-using ExcelConnector;
-using GrantAccess;
 
 namespace Project_Indexer
 {

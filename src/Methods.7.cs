@@ -12,8 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using zip = ICSharpCode.SharpZipLib.Zip;
 
-using application = Microsoft.Office.Interop.Excel.Application;
-using Microsoft.Office.Interop.Excel;
 
 using ZipFile = ICSharpCode.SharpZipLib.Zip.ZipFile;
 
