@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Project_Indexer.Classes;
@@ -59,7 +60,6 @@ namespace Project_Indexer
                 // 1 = xlSrcRange and xlYes: the range's first row is the table's header.
                 dynamic table = worksheet.ListObjects.Add(1, worksheet.Range[worksheet.Cells[headerRow, 1], worksheet.Cells[headerRow + 1, columns]], MyGlobals.misValue, 1);
                 table.Name = indexTables[i];
-                worksheet.Columns.AutoFit();
 
                 Marshal.ReleaseComObject(worksheet);
             }
@@ -72,45 +72,24 @@ namespace Project_Indexer
         /// </summary>
         public static void pullinDesc()
         {
-            string desc;
-
-            Dictionary<string, string> descriptions = readDescriptions(0, 1, false);
-            foreach (Basemap item in MyGlobals.BMList)
-                if (descriptions.TryGetValue(item.BM_FileName, out desc)) item.BM_Desc = desc;
-
-            descriptions = readDescriptions(1, 2, true);
-            foreach (Sheet item in MyGlobals.SHList)
-                if (descriptions.TryGetValue(item.SH_FileName + item.SH_Name, out desc)) item.SH_Desc = desc;
-
-            descriptions = readDescriptions(2, 1, false);
-            foreach (Alignment item in MyGlobals.AlignList)
-                if (descriptions.TryGetValue(item.Align_FileName, out desc)) item.Align_Desc = desc;
-
-            descriptions = readDescriptions(3, 1, false);
-            foreach (Surface item in MyGlobals.SurfList)
-                if (descriptions.TryGetValue(item.Surf_FileName, out desc)) item.Surf_Desc = desc;
-
-            descriptions = readDescriptions(4, 1, false);
-            foreach (Info item in MyGlobals.InfoList)
-                if (descriptions.TryGetValue(item.Info_FileName, out desc)) item.Info_Desc = desc;
-
-            descriptions = readDescriptions(5, 1, false);
-            foreach (Survey item in MyGlobals.SurveyList)
-                if (descriptions.TryGetValue(item.Survey_FileName, out desc)) item.Survey_Desc = desc;
-
-            descriptions = readDescriptions(6, 1, false);
-            foreach (Model item in MyGlobals.ModelList)
-                if (descriptions.TryGetValue(item.Model_FileName, out desc)) item.Model_Desc = desc;
+            keepDescriptions(0, MyGlobals.BMList, item => item.BM_FileName, (item, desc) => item.BM_Desc = desc);
+            keepDescriptions(1, MyGlobals.SHList, item => item.SH_FileName + item.SH_Name, (item, desc) => item.SH_Desc = desc);
+            keepDescriptions(2, MyGlobals.AlignList, item => item.Align_FileName, (item, desc) => item.Align_Desc = desc);
+            keepDescriptions(3, MyGlobals.SurfList, item => item.Surf_FileName, (item, desc) => item.Surf_Desc = desc);
+            keepDescriptions(4, MyGlobals.InfoList, item => item.Info_FileName, (item, desc) => item.Info_Desc = desc);
+            keepDescriptions(5, MyGlobals.SurveyList, item => item.Survey_FileName, (item, desc) => item.Survey_Desc = desc);
+            keepDescriptions(6, MyGlobals.ModelList, item => item.Model_FileName, (item, desc) => item.Model_Desc = desc);
         }
 
         /// <summary>
-        /// Maps each filled row of index table number <paramref name="index"/> to its description
-        /// (the table's last column). The key is the text of column keyColumn, joined with the next
-        /// column's when joinNext is set; the first row wins where keys repeat.
+        /// Gives each entry the description (last column) of the first filled row of index table
+        /// number <paramref name="index"/> whose key matches the entry's: the file name in column 1,
+        /// or for Sheets columns 2 and 3 joined.
         /// </summary>
-        private static Dictionary<string, string> readDescriptions(int index, int keyColumn, bool joinNext)
+        private static void keepDescriptions<T>(int index, IEnumerable<T> entries, Func<T, string> key, Action<T, string> setDescription)
         {
             Dictionary<string, string> descriptions = new Dictionary<string, string>();
+            int keyColumn = indexTables[index] == "Sheets" ? 2 : 1;
             dynamic worksheet = MyGlobals.xlWorkBook.Sheets[indexSheets[index]];
 
             for (int i = 1; i <= worksheet.ListObjects.Count; i++)
@@ -125,24 +104,31 @@ namespace Project_Indexer
                         dynamic cells = rows[r].Range.Cells;
                         if (cells[1, keyColumn].Value != null)
                         {
-                            string key = cells[1, keyColumn].Value + "";
-                            if (joinNext)
+                            string rowKey = cells[1, keyColumn].Value + "";
+                            if (keyColumn == 2)
                             {
-                                key = key + cells[1, keyColumn + 1].Value;
+                                rowKey = rowKey + cells[1, 3].Value;
                             }
                             string description = cells[1, descColumn].Value + "";
-                            if (description != "" && !descriptions.ContainsKey(key))
+                            if (description != "" && !descriptions.ContainsKey(rowKey))
                             {
-                                descriptions.Add(key, description);
+                                descriptions.Add(rowKey, description);
                             }
                         }
                     }
                     break;
                 }
             }
-
             Marshal.ReleaseComObject(worksheet);
-            return descriptions;
+
+            string desc;
+            foreach (T entry in entries)
+            {
+                if (descriptions.TryGetValue(key(entry), out desc))
+                {
+                    setDescription(entry, desc);
+                }
+            }
         }
     }
 }
