@@ -18,7 +18,7 @@ namespace Project_Indexer.Tests
         public ProjectWiseTests()
         {
             Environment.SetEnvironmentVariable("PW_DATASOURCE", datasource);
-            Environment.SetEnvironmentVariable("PW_WORKDIR", Path.Combine(datasource + "-working"));
+            Environment.SetEnvironmentVariable("PW_WORKDIR", datasource + "-working");
         }
 
         private void write(string documentPath)
