@@ -364,8 +364,7 @@ namespace ODOTPWWrappers
         /// </summary>
         public static string getPWFolderAddress(int projectId)
         {
-            string path = PWWrappers.projectPath(projectId);
-            return path == null ? null : @"pw:\\" + PWWrappers.datasourceName + @"\Documents\" + path;
+            return address(PWWrappers.projectPath(projectId));
         }
 
         /// <summary>
@@ -373,7 +372,11 @@ namespace ODOTPWWrappers
         /// </summary>
         public static string getPWDocAddress(int projectId, int documentId)
         {
-            string path = PWWrappers.documentPath(projectId, documentId);
+            return address(PWWrappers.documentPath(projectId, documentId));
+        }
+
+        private static string address(string path)
+        {
             return path == null ? null : @"pw:\\" + PWWrappers.datasourceName + @"\Documents\" + path;
         }
     }
