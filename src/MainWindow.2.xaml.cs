@@ -889,8 +889,8 @@ namespace Project_Indexer
                     tabSurvey.IsEnabled = true;
                     tabModels.IsEnabled = true;
 
-                    // isvalidExcel is only set on the update-existing path. A new workbook keeps
-                    // whatever value an earlier run left.
+                    // isvalidExcel is set by checkExExcel's result on the update path and by
+                    // setupNewExcel for a new workbook.
                     if (MyGlobals.isvalidExcel)
                     {
                         btnPlaceBM.IsEnabled = true;

@@ -27,7 +27,8 @@ namespace Project_Indexer
         /// per list, titled on row 1 with the PID folder and project name, each holding its table
         /// with a header and one empty body row. Tables head row 2 and take data from row 3, except
         /// Alignments, whose row 2 heads the horizontal and vertical columns, so its table heads row
-        /// 3 and takes data from row 4 (where getFilesForZIP reads them).
+        /// 3 and takes data from row 4 (where getFilesForZIP reads them). The workbook is then a
+        /// valid index (MyGlobals.isvalidExcel).
         /// </summary>
         public static void setupNewExcel(string pidFolder, string projectName)
         {
@@ -63,6 +64,7 @@ namespace Project_Indexer
 
                 Marshal.ReleaseComObject(worksheet);
             }
+            MyGlobals.isvalidExcel = true;
         }
 
         /// <summary>

@@ -7,9 +7,11 @@ using System.Reflection;
 namespace Shell32 {
     /// <summary>
     /// The Guid must match the Shell32 Folder interface, because TypeIdentifier makes this local
-    /// type stand in for it.
+    /// type stand in for it. Only some of its members are declared, so calls go through IDispatch
+    /// by DispId rather than by vtable slot.
     /// </summary>
     [ComImport, Guid("BBCBDE60-C3FF-11CE-8350-444553540000")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Title")]
     [TypeIdentifier]
     public interface Folder {
