@@ -1,7 +1,8 @@
 // Stand-in for ODOTPWWrappers, the program's way into the ProjectWise document server, which can't
 // be had here. Its datasource is a folder on this machine named by the environment variable
 // PW_DATASOURCE: each sub-folder is a project, each file a document. Documents are copied out to the
-// local working folder named by PW_WORKDIR (a folder under the temp folder when unset). Without
+// local working folder named by PW_WORKDIR (a folder under the temp folder when unset), created when
+// the setting is read; a local copy as new as its document is left as it is. Without
 // PW_DATASOURCE, aaApi_Initialize answers false and the program uses its local dialogs. Sign-in is
 // not rebuilt: the login dialog answers IDOK.
 using System;
@@ -44,8 +45,10 @@ namespace ODOTPWWrappers
         private const int DATASOURCE_NAME = 7;
         private const int LOCAL_WORKING_DIRECTORY = 171;
 
-        // Projects and documents by id: id n is entry n - 1, a path from the datasource folder with
-        // "\" between its parts. An id, once given, keeps its path for the whole run.
+        // Projects and documents by id: id FIRST_ID + n is entry n, a path from the datasource folder
+        // with "\" between its parts. An id, once given, keeps its path for the whole run. Ids start
+        // above the dialog answer codes (IDOK, IDABORT...) that callers test a project id against.
+        private const int FIRST_ID = 1001;
         private static readonly List<string> projects = new List<string>();
         private static readonly List<string> documents = new List<string>();
 
@@ -74,7 +77,7 @@ namespace ODOTPWWrappers
 
         internal static string projectPath(int projectId)
         {
-            return projectId >= 1 && projectId <= projects.Count ? projects[projectId - 1] : null;
+            return pathOf(projects, projectId);
         }
 
         /// <summary>
@@ -83,7 +86,7 @@ namespace ODOTPWWrappers
         internal static string documentPath(int projectId, int documentId)
         {
             string folder = projectPath(projectId);
-            string path = documentId >= 1 && documentId <= documents.Count ? documents[documentId - 1] : null;
+            string path = pathOf(documents, documentId);
             return folder != null && path != null && path.Substring(0, path.LastIndexOf('\\')) == folder ? path : null;
         }
 
@@ -101,7 +104,12 @@ namespace ODOTPWWrappers
             {
                 registry.Add(path);
             }
-            return registry.IndexOf(path) + 1;
+            return registry.IndexOf(path) + FIRST_ID;
+        }
+
+        private static string pathOf(List<string> registry, int id)
+        {
+            return id >= FIRST_ID && id < FIRST_ID + registry.Count ? registry[id - FIRST_ID] : null;
         }
 
         private static string local(string path)
@@ -146,6 +154,7 @@ namespace ODOTPWWrappers
             {
                 return false;
             }
+            Directory.CreateDirectory(workingFolder);
             value.Clear().Append(workingFolder);
             return true;
         }
@@ -245,7 +254,8 @@ namespace ODOTPWWrappers
 
         /// <summary>
         /// Copies the documents the items name into the folder workingPath holds, under their project
-        /// path, and leaves the local file's path in workingPath. Answers 1 on success.
+        /// path, unless the local copy is as new, and leaves the local file's path in workingPath.
+        /// Answers 1 on success.
         /// </summary>
         public static int aaApi_CopyOutDocuments(int flags, int count, IntPtr items, StringBuilder errors, StringBuilder workingPath, int length)
         {
@@ -285,7 +295,10 @@ namespace ODOTPWWrappers
             }
             string copy = Path.Combine(folder, path.Replace('\\', Path.DirectorySeparatorChar));
             Directory.CreateDirectory(Path.GetDirectoryName(copy));
-            File.Copy(local(path), copy, true);
+            if (!File.Exists(copy) || File.GetLastWriteTimeUtc(copy) < File.GetLastWriteTimeUtc(local(path)))
+            {
+                File.Copy(local(path), copy, true);
+            }
             return copy;
         }
 
