@@ -57,6 +57,11 @@ namespace Project_Indexer
                 // Casts again after the cleanup, so the list lines up index for index with
                 // SelectedItems.
                 SelectedModel = dgridModels.SelectedItems.Cast<Model>().ToList();
+                // Only the placeholder row was selected: the table is left as it is.
+                if (SelectedModel.Count == 0)
+                {
+                    return;
+                }
                 dynamic xlWorkSheet3d;
                 try
                 {

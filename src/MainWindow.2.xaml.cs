@@ -572,8 +572,8 @@ namespace Project_Indexer
                                 //Get the files display name
                                 string tempName = temppath2.Substring(dialogvalue[1].Length, temppath2.Length - dialogvalue[1].Length);
                                 // This file-level comment is used unless option [10] is set and
-                                // the model has its own description. A model description, once
-                                // applied, also carries over to the file's later models.
+                                // the model has its own description, which applies to that model
+                                // alone.
                                 string comment = Methods.getComments(tempPath);
                                 //Get a list of all the design models contained in the file
                                 List<string> listdgnmodels = Methods.getModels(tempPath);
@@ -582,9 +582,10 @@ namespace Project_Indexer
                                     // Each model entry is "name~description~sheet number". A sheet
                                     // number of "0" is shown as blank.
                                     string[] tempmodel = dgnmodel.Split('~');
+                                    string modelComment = comment;
                                     if (dialogvalue[10] == "True" && tempmodel[1] != "")
                                     {
-                                        comment = tempmodel[1];
+                                        modelComment = tempmodel[1];
                                     }
                                     string tempsheetnum;
                                     if (tempmodel[2] == "0")
@@ -596,7 +597,7 @@ namespace Project_Indexer
                                         tempsheetnum = tempmodel[2];
                                     }
                                     //Enter the values into the database (sheet)
-                                    MyGlobals.SHList.Add(new Sheet(tempsheetnum, tempName, tempmodel[0], comment));
+                                    MyGlobals.SHList.Add(new Sheet(tempsheetnum, tempName, tempmodel[0], modelComment));
                                 }
                             }
                             if (tempListdwg.Count > 0)
@@ -618,9 +619,10 @@ namespace Project_Indexer
                                     foreach (string dgnmodel in listdwgmodels)
                                     {
                                         string[] tempmodel = dgnmodel.Split('~');
+                                        string modelComment = comment;
                                         if (dialogvalue[10] == "True" && tempmodel[1] != "")
                                         {
-                                            comment = tempmodel[1];
+                                            modelComment = tempmodel[1];
                                         }
                                         string tempsheetnum;
                                         if (tempmodel[2] == "0")
@@ -632,7 +634,7 @@ namespace Project_Indexer
                                             tempsheetnum = tempmodel[2];
                                         }
                                         //Enter the values into the database (sheet)
-                                        MyGlobals.SHList.Add(new Sheet(tempsheetnum, tempName, tempmodel[0], comment));
+                                        MyGlobals.SHList.Add(new Sheet(tempsheetnum, tempName, tempmodel[0], modelComment));
                                     }
                                 }
                             }
@@ -695,12 +697,11 @@ namespace Project_Indexer
                 //Check for create new excel or update existing excel
                 if (dialogvalue[6] == "False")
                 {
-                    // Returning here skips the final UI update below, so the progress bar and
-                    // grids are not refreshed for runs without Excel.
-                    return;
+                    // Without Excel no workbook is set up; the final UI update below still shows
+                    // the lists.
                 }
                 //For create new excel file
-                if (dialogvalue[0] == "True")
+                else if (dialogvalue[0] == "True")
                 {
                     //Send GA stats that a excel file was created
                     bool GAsend = GAMethods.sendAnalyticsCheck();
@@ -743,11 +744,18 @@ namespace Project_Indexer
 
 
                     //if the document selected is a PW document we need to check it out first
-                    if (dialogvalue[4].Contains("pw:"))
+                    // A ProjectWise workbook is checked out to a local copy. The local path is
+                    // what an open Excel window would show. A failed check-out (the file may be
+                    // checked out by another user) gives no path: nothing is opened or updated.
+                    string localPath = dialogvalue[4].Contains("pw:") ? Methods.getLocalPathandCheckOutPWExcel() : dialogvalue[4];
+                    if (localPath == null)
                     {
-                        // A ProjectWise workbook is checked out to a local copy. The local path is
-                        // what an open Excel window would show.
-                        string localPath = Methods.getLocalPathandCheckOutPWExcel();
+                        System.Windows.MessageBox.Show("Unable to check out the Project Index file from Projectwise. It may be checked out by another user.");
+                        MyGlobals.xlWorkBook = null;
+                        MyGlobals.isvalidExcel = false;
+                    }
+                    else if (dialogvalue[4].Contains("pw:"))
+                    {
                         string filecheck = "";
                         bool isExappOpen;
                         // Same way of trimming the drive or server and share as used for zipping.
@@ -845,7 +853,7 @@ namespace Project_Indexer
                     }
 
                     //Validate that the document chosen is a Project Excel File
-                    bool isvalidExcel = Methods.checkExExcel(MyGlobals.xlWorkBook);
+                    bool isvalidExcel = MyGlobals.xlWorkBook != null && Methods.checkExExcel(MyGlobals.xlWorkBook);
                     if (isvalidExcel)
                     {
                         MyGlobals.isvalidExcel = true;
@@ -856,7 +864,7 @@ namespace Project_Indexer
                             Methods.pullinDesc();
                         }
                     }
-                    else
+                    else if (MyGlobals.xlWorkBook != null)
                     {
                         System.Windows.MessageBox.Show("The existing excel file is not a valid Project Index file. Not all functions of this application will work");
                         MyGlobals.isvalidExcel = false;
@@ -869,6 +877,7 @@ namespace Project_Indexer
                 progressBar1.IsIndeterminate = false;
                 progressBar1.Value = 0;
                 ProgressText.Text = "Process Complete";
+                btnSearch.IsEnabled = true;
 
                 //Update the datagrids for each tab with their corrisponding information
                 dgridBasemaps.DataContext = MyGlobals.BMList;

@@ -58,6 +58,11 @@ namespace Project_Indexer
                     }
                 }
                 List<Classes.Basemap> SelectedBM = dgridBasemaps.SelectedItems.Cast<Classes.Basemap>().ToList();
+                // Only the placeholder row was selected: the table is left as it is.
+                if (SelectedBM.Count == 0)
+                {
+                    return;
+                }
 
                 try
                 {

@@ -33,6 +33,11 @@ namespace Project_Indexer
                 }
                 // Cast again after any removal, so only Sheet items are listed here.
                 List<Sheet> SelectedSH = dgridSheets.SelectedItems.Cast<Sheet>().ToList();
+                // Only the placeholder row was selected: the table is left as it is.
+                if (SelectedSH.Count == 0)
+                {
+                    return;
+                }
                 try { xlWorksheetCADD = MyGlobals.xlWorkBook.Sheets["CADD Sheets"]; } catch { System.Windows.MessageBox.Show("Project Index Excel file was closed! Can not place any data to excel file!"); return; }
                 int offset = 1;
                 // ListObjects is 1-based; offset ends past Count when no table is named "Sheets",

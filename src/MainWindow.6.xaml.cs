@@ -62,6 +62,11 @@ namespace Project_Indexer
                 // This is cast again after the cleanup, and it still throws if any selected item
                 // is not an Alignment.
                 List<Alignment> SelectedAlign = dgridAlignments.SelectedItems.Cast<Alignment>().ToList();
+                // Only the placeholder row was selected: the table is left as it is.
+                if (SelectedAlign.Count == 0)
+                {
+                    return;
+                }
 
                 dynamic an;
 

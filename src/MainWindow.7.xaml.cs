@@ -62,6 +62,11 @@ namespace Project_Indexer
                     }
                     SelectedSurf = dgridSurfaces.SelectedItems.Cast<Surface>().ToList();
                 }
+                // Only the placeholder row was selected: the table is left as it is.
+                if (SelectedSurf.Count == 0)
+                {
+                    return;
+                }
     
                 //Open search Project_Index file - excel sheet
                 try

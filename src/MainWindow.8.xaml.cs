@@ -61,6 +61,11 @@ namespace Project_Indexer
                 }
 
                 List<Info> SelectedInfo = dgridInfo.SelectedItems.Cast<Info>().ToList();
+                // Only the placeholder row was selected: the table is left as it is.
+                if (SelectedInfo.Count == 0)
+                {
+                    return;
+                }
                 try
                 {
                     // This throws once the workbook has been closed, and that is the only point

@@ -45,6 +45,11 @@ namespace Project_Indexer
 
                 // Cast to List
                 List<Project_Indexer.Classes.Survey> SelectedSurvey = dgridSurvey.SelectedItems.Cast<Project_Indexer.Classes.Survey>().ToList();
+                // Only the placeholder row was selected: the table is left as it is.
+                if (SelectedSurvey.Count == 0)
+                {
+                    return;
+                }
 
                 // check if file is there
                 try

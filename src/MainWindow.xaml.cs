@@ -410,13 +410,16 @@ namespace Project_Indexer
                         isInt = int.TryParse(folderStr, out folderInt);
                     }
 
+                    // An earlier folder's values are cleared, so they aren't sent with this one.
+                    txtMainCounty.Text = "";
+                    txtProjName.Text = "";
+                    txtRealPIDValue.Text = "";
                     if (isInt)
                     {
                         string pidInfo = Methods.getTIMSPIDProp(folderInt, "LOCALE_SHORT_NME");
 
                         // The project name and real PID are filled in only when the county lookup
-                        // returns a value, so a known PID with no county leaves the older values
-                        // in those boxes.
+                        // returns a value; otherwise those boxes stay empty.
                         if (pidInfo != null)
                         {
                             txtMainCounty.Text = pidInfo;
@@ -801,9 +804,10 @@ namespace Project_Indexer
             // or using a pool thread would alter how those COM calls are made.
             workerThread.SetApartmentState(ApartmentState.STA);
             workerThread.Start();
-            // The bar is set to indeterminate only after the thread starts. A second click is not
-            // blocked here, so another worker can be started while the first is still running.
+            // The bar is set to indeterminate only after the thread starts. Search stays disabled
+            // until the worker's final UI update, so a second worker can't start meanwhile.
             progressBar1.IsIndeterminate = true;
+            btnSearch.IsEnabled = false;
         }
 
         #endregion

@@ -50,9 +50,7 @@ namespace Project_Indexer
                 //* Roadway or RoW folders *//
                 if (dir.ToUpper().Contains("ROADWAY"))
                 {
-                    // This branch lists every file under PIDDir, not just this folder, and repeats
-                    // that for each matching folder, so the result can hold duplicates.
-                    FullDirList.AddRange(Directory.GetFiles(PIDDir, "*.*", System.IO.SearchOption.AllDirectories).ToList());
+                    FullDirList.AddRange(Directory.GetFiles(dir, "*.*", System.IO.SearchOption.AllDirectories).ToList());
                 }
             }
 

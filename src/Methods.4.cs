@@ -13,7 +13,7 @@ namespace Project_Indexer
 
         /// <summary>
         /// Checks out the selected document into the user's temp folder and returns the local path
-        /// that the server writes back into the buffer.
+        /// that the server writes back into the buffer, or null when the check-out fails.
         /// </summary>
         public static string getLocalPathandCheckOutPWExcel()
         {
@@ -49,7 +49,7 @@ namespace Project_Indexer
             Marshal.FreeHGlobal(item_ptr);
             item_ptr = IntPtr.Zero;
 
-            return strBuilder.ToString();
+            return success ? strBuilder.ToString() : null;
         }
 
 

@@ -201,11 +201,14 @@ namespace Project_Indexer
             try
             {
                 z.CommitUpdate();
-                z.Close();
             }
             catch (Exception e)
             {
                 System.Windows.MessageBox.Show(e.Message.ToString(), "ERROR adding files to ZIP");
+            }
+            finally
+            {
+                z.Close();
             }
 
             // fileNameTemp holds the temp index copy's path, and it must be deleted after
@@ -256,11 +259,11 @@ namespace Project_Indexer
                     {
                         childList.Add(id);
                     }
-                    // A "ROADWAY" child queues every child of the selected project, including ones
-                    // already added above, and stops the scan, so folders can be visited and their
-                    // documents listed more than once.
+                    // A "ROADWAY" child queues every child of the selected project and stops the
+                    // scan. The matches above are dropped first, so none is visited twice.
                     if (name.ToUpper().Contains("ROADWAY"))
                     {
+                        childList.Clear();
                         for (int j = 0; j <= projCNT - 1; j++)
                         {
                             int id2 = PWWrappers.aaApi_GetProjectNumericProperty(idxType, j);
@@ -273,9 +276,9 @@ namespace Project_Indexer
             }
 
             // Breadth-first walk over the repository folders: childList[0] is processed, its
-            // children are appended, then it is removed, until the queue is empty. This throws if
-            // childList starts empty, which happens when no child folder name matched.
-            do
+            // children are appended, then it is removed, until the queue is empty. When no child
+            // folder name matched, the queue starts empty and nothing is listed.
+            while (childList.Count > 0)
             {
                 //get all the documents this project
                 int codeQty = PWWrappers.aaApi_SelectDocumentsByProjectId(childList[0]);
@@ -325,7 +328,6 @@ namespace Project_Indexer
                 //remove item that was just used
                 childList.RemoveAt(0);
             }
-            while (childList.Count > 0);
 
 
             string[] pwFileNames = pwFiles.ToArray();
@@ -522,11 +524,14 @@ namespace Project_Indexer
             try
             {
                 z.CommitUpdate();
-                z.Close();
             }
             catch (Exception e)
             {
                 System.Windows.MessageBox.Show(e.InnerException != null ? e.InnerException.ToString() : e.Message, "ERROR adding files to ZIP");
+            }
+            finally
+            {
+                z.Close();
             }
 
             // Temp files are removed only after the commit, because the zip reads the added files

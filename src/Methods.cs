@@ -160,7 +160,8 @@ namespace Project_Indexer
                         {
 
                             // A Roadway child queues every child of the selected project and stops
-                            // scanning. The matches above are still kept in plevels.
+                            // scanning. The matches above are dropped first, so none is queued twice.
+                            plevels.Clear();
                             for (int i2 = 0, loopTo1 = nProjectCount - 1; i2 <= loopTo1; i2++)
                             {
                                 int nLevelID2 = aaApi_GetProjectNumericProperty(PW_DOCUMENT_CLASS, i2);

@@ -46,10 +46,11 @@ namespace Shell32 {
     }
     /// <summary>
     /// TypeIdentifier lets this local copy be treated as the same type as the embedded shell
-    /// interface.
+    /// interface. As with Folder, only Name is declared, so it is called through IDispatch.
     /// </summary>
     [ComImport]
     [Guid("FAC32C80-CBE4-11CE-8350-444553540000")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Name")]
     [TypeIdentifier]
     public interface FolderItem {

@@ -36,11 +36,13 @@ namespace Project_Indexer.Tests
         }
 
         [Fact]
-        public void RoadwayFolderListsTheWholeProjectTree()
+        public void RoadwayFolderListsItsOwnFilesOnce()
         {
-            string[] all = { write("Roadway/plan.dgn"), write("900-Misc/misc.dgn"), write("readme.txt") };
+            string[] roadway = { write("Roadway/plan.dgn"), write("Roadway/Sheets/sheet.dgn") };
+            write("900-Misc/misc.dgn");
+            write("readme.txt");
 
-            Assert.Equal(all.OrderBy(f => f), Methods.getFiles(pidFolder).OrderBy(f => f));
+            Assert.Equal(roadway.OrderBy(f => f), Methods.getFiles(pidFolder).OrderBy(f => f));
         }
 
         [Fact]

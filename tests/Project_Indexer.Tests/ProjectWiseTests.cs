@@ -80,13 +80,15 @@ namespace Project_Indexer.Tests
         }
 
         [Fact]
-        public void RoadwayProjectTakesEveryChildProject()
+        public void RoadwayProjectTakesEveryChildProjectOnce()
         {
             write(@"D1\12345_Road\Roadway\plan.dgn");
             write(@"D1\12345_Road\900-Misc\misc.dgn");
+            write(@"D1\12345_Road\400-Design\bm.dgn");
 
             Assert.Equal(new[]
             {
+                address(@"D1\12345_Road\400-Design\bm.dgn"),
                 address(@"D1\12345_Road\900-Misc\misc.dgn"),
                 address(@"D1\12345_Road\Roadway\plan.dgn")
             }, scan(@"D1\12345_Road").Select(row => row[0]));
@@ -105,6 +107,10 @@ namespace Project_Indexer.Tests
                 Assert.Equal("12345_ProjectIndex.xlsx", Path.GetFileName(copy));
                 Assert.Equal(@"D1\12345_Road\ProjAdmin\12345_ProjectIndex.xlsx", File.ReadAllText(copy));
             }
+
+            // A document the project doesn't hold can't be checked out: no path is given.
+            MyGlobals.selectedFileDocID = -1;
+            Assert.Null(Methods.getLocalPathandCheckOutPWExcel());
         }
     }
 }
