@@ -33,7 +33,7 @@ namespace Project_Indexer
         /// [10] use model descriptions as sheet comments. Any field that itself contains '~' shifts
         /// every later index.
         /// </summary>
-        private void workerthread(string e)//Threading worker section, runs the meat of the process
+        private void workerthread(string dialogValues)//Threading worker section, runs the meat of the process
         {
             // The previous filter returned here is never restored, so this window stays the COM
             // message filter after the job ends.
@@ -41,7 +41,7 @@ namespace Project_Indexer
             //Allows for more COM communication requests to complete without messagefilter error
             CoRegisterMessageFilter(this, out oldFilter);
             //split the input from the processs data construct for use through out
-            string[] dialogvalue = e.Split('~');
+            string[] dialogvalue = dialogValues.Split('~');
 
             //Test to see if a zip file is to be created use existing information
             if (dialogvalue[7] == "True")
@@ -51,15 +51,15 @@ namespace Project_Indexer
                 if (GAsend)
                 {
                     var value = GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "CreateZip");
-                    var result = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", value).ConfigureAwait(false);
+                    MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", value).ConfigureAwait(false);
                 }
 
 
                 //start the process to for creation of the zip file
-                this.updateProcessBar(2, string.Format("Adding files to ZIP..."));
+                this.updateProcessBar(2, "Adding files to ZIP...");
 
                 string localExcelPath = null;
-                bool isExcelAlreadyOpen = false;
+                bool closeWorkbook = false;
                 bool isExcelOpenedByApp = false;
                 bool sessionAvailable = true;
                 if (MyGlobals.isPWLogedIn)
@@ -113,21 +113,16 @@ namespace Project_Indexer
                         filecheck = localExcelPath.Substring(c + 1, localExcelPath.Length - c - 1);
                     }
 
-                    // Despite the name, this flag first means the workbook was found open
-                    // anywhere. Further down it is reused to mean Excel was started here.
-                    isExcelOpenedByApp = excelConnectorMethods.isExcelOpenbyName(filecheck);
-
                     //If the excel file is already open
-                    if (isExcelOpenedByApp)
+                    if (excelConnectorMethods.isExcelOpenbyName(filecheck))
                     {
                         System.Windows.Application.Current.Dispatcher.Invoke(() =>
                         {
                             MyGlobals.xlWorkBook = excelConnectorMethods.getExcelWBObjectbyName(filecheck);
                             MyGlobals.xlApp = MyGlobals.xlWorkBook.Parent;
                         });
-                        // False means "leave it open": a workbook the user already had open is not
-                        // closed after zipping.
-                        isExcelAlreadyOpen = false;
+                        // A workbook the user already had open is not closed after zipping.
+                        closeWorkbook = false;
                     }
                     //if the excel file is not open, open it in the active or a new excel instance
                     else
@@ -156,9 +151,8 @@ namespace Project_Indexer
                             MyGlobals.xlWorkBook = MyGlobals.xlApp.Workbooks.Open(localExcelPath);
                         });
                         MyGlobals.xlApp.Visible = true;
-                        // True here means "close it afterwards", because this job opened the
-                        // workbook.
-                        isExcelAlreadyOpen = true;
+                        // This job opened the workbook, so it is closed afterwards.
+                        closeWorkbook = true;
                     }
 
                     // A null result marks a workbook that is not a Project Index file. A non-null
@@ -204,7 +198,7 @@ namespace Project_Indexer
                                 }
                             }
                             //For Projectwise zip files the excel file is left as it is
-                            isExcelAlreadyOpen = false;
+                            closeWorkbook = false;
                         }
                         else
                         {
@@ -229,7 +223,7 @@ namespace Project_Indexer
                         System.Windows.MessageBox.Show("The existing excel file is not a valid Project Index file. Could not create zip file!");
                     }
                     //Restore the excel file to its preopened state
-                    if (isExcelAlreadyOpen)
+                    if (closeWorkbook)
                     {
                         // Cleanup runs only for a workbook this job opened. Excel is quit only
                         // when this job also started Excel, so a user's running Excel is left
@@ -256,16 +250,15 @@ namespace Project_Indexer
             else
             {
                 //Get information from the TTM directory to create the entries
-                this.updateProcessBar(2, string.Format("Searching PID directory..."));
+                this.updateProcessBar(2, "Searching PID directory...");
 
                 //PW
+                // The two arrays are parallel: entry i of tempFiles pairs with the local copy at
+                // tempLocalFiles[i].
                 string[] tempFiles, tempLocalFiles;
-                // The three arrays are parallel. Entry i of tempFiles pairs with the local copy at
-                // tempLocalFiles[i] and the project/document id at tempProjIDs[i].
-                string[] tempProjIDs;
                 if (dialogvalue[1].Contains("pw:"))
                 {
-                    // When the session cannot be set, all three arrays stay null. Every list is
+                    // When the session cannot be set, both arrays stay null. Every list is
                     // then left empty, but Excel is still set up below.
                     bool goodsession = ODOTPWWrappers.PWWrappers.aaApi_SetCurrentSession(Convert.ToUInt32(dialogvalue[8]));
                     if (goodsession)
@@ -274,25 +267,20 @@ namespace Project_Indexer
                         Methods.getPWdocs();
                         tempFiles = MyGlobals.PWFiles.ToArray();
                         tempLocalFiles = MyGlobals.PWLocalFiles.ToArray();
-                        tempProjIDs = MyGlobals.PWProjDocIDs.ToArray();
                     }
                     else
                     {
                         tempFiles = null;
                         tempLocalFiles = null;
-                        tempProjIDs = null;
                     }
                 }
                 else
                 {
                     //Get the files on the H drive list through the projects associated to the TTM directory
                     tempFiles = Methods.getFiles(dialogvalue[1]);
-                    // A folder search has no separate local copies or ids, so the same array
-                    // serves all three roles and index alignment still holds.
+                    // A folder search has no separate local copies, so the same array serves
+                    // both roles and index alignment still holds.
                     tempLocalFiles = tempFiles;
-                    // The id array holds paths here. tempProjID is read in the loop below but not
-                    // used.
-                    tempProjIDs = tempFiles;
                 }
 
                 //Initialize each observablecollection, a list of constructed classes for the datagrid entry purpose
@@ -314,8 +302,8 @@ namespace Project_Indexer
                 List<string> tempListdgn = new List<string>();
                 if (tempFiles != null)
                 {
-                    //List of sheet models within an alignment file name
-                    List<string> AlignSheetsModels = new List<string>();
+                    //Sheet files whose path holds '~', left out of the sheet lists
+                    List<string> skippedSheets = new List<string>();
 
                     // Each file lands in the first category it matches, so order matters. "SURVEY"
                     // anywhere in the path wins over the BASEMAPS and SHEETS folders, and folder
@@ -328,7 +316,6 @@ namespace Project_Indexer
                             // aligned with the file's position even after a caught error.
                             pwIndex++;
                             string tempLocalPath = tempLocalFiles[pwIndex];
-                            string tempProjID = tempProjIDs[pwIndex];
                             string comment = null;
 
                             //Get the files display name
@@ -380,10 +367,10 @@ namespace Project_Indexer
                             {
                                 // A sheet path containing '~' cannot go into the "path~index"
                                 // lists because Split would break it. It is set aside in
-                                // AlignSheetsModels, which nothing here reads.
+                                // skippedSheets, which nothing here reads.
                                 if (file.Contains("~"))
                                 {
-                                    AlignSheetsModels.Add(file);
+                                    skippedSheets.Add(file);
                                 }
                                 else if (extension == ".DGN")
                                 {
@@ -559,18 +546,18 @@ namespace Project_Indexer
                         if (MyGlobals.isMSInstalled)
                         {
                             //Gather up all the files, split up each path
-                            foreach (string install in tempListdgn)
+                            foreach (string entry in tempListdgn)
                             {
-                                string[] tempStrdgn = install.Split('~');
+                                string[] entryParts = entry.Split('~');
                                 string tempPath;
-                                string temppath2 = tempStrdgn[0];
+                                string sheetFile = entryParts[0];
                                 // The index stored after '~' selects the local copy, because
                                 // ProjectWise documents are read from their local path.
-                                tempPath = tempLocalFiles[Convert.ToInt32(tempStrdgn[1])];
+                                tempPath = tempLocalFiles[Convert.ToInt32(entryParts[1])];
 
 
                                 //Get the files display name
-                                string tempName = temppath2.Substring(dialogvalue[1].Length, temppath2.Length - dialogvalue[1].Length);
+                                string tempName = sheetFile.Substring(dialogvalue[1].Length, sheetFile.Length - dialogvalue[1].Length);
                                 // This file-level comment is used unless option [10] is set and
                                 // the model has its own description, which applies to that model
                                 // alone.
@@ -604,21 +591,21 @@ namespace Project_Indexer
                             {
                                 dwgFilesHandled = true;
                                 //Gather up all the files, split up each path
-                                foreach (string install in tempListdwg)
+                                foreach (string entry in tempListdwg)
                                 {
-                                    string[] tempStrdgn = install.Split('~');
+                                    string[] entryParts = entry.Split('~');
                                     string tempPath;
-                                    string temppath2 = tempStrdgn[0];
-                                    tempPath = tempLocalFiles[Convert.ToInt32(tempStrdgn[1])];
+                                    string sheetFile = entryParts[0];
+                                    tempPath = tempLocalFiles[Convert.ToInt32(entryParts[1])];
 
                                     //Get the files display name
-                                    string tempName = temppath2.Substring(dialogvalue[1].Length, temppath2.Length - dialogvalue[1].Length);
+                                    string tempName = sheetFile.Substring(dialogvalue[1].Length, sheetFile.Length - dialogvalue[1].Length);
                                     string comment = Methods.getComments(tempPath);
                                     //Get a list of all the models contained in the file
                                     List<string> listdwgmodels = Methods.getModels(tempPath);
-                                    foreach (string dgnmodel in listdwgmodels)
+                                    foreach (string dwgmodel in listdwgmodels)
                                     {
-                                        string[] tempmodel = dgnmodel.Split('~');
+                                        string[] tempmodel = dwgmodel.Split('~');
                                         string modelComment = comment;
                                         if (dialogvalue[10] == "True" && tempmodel[1] != "")
                                         {
@@ -660,15 +647,13 @@ namespace Project_Indexer
                         {
                             //Enter what we can about the files we have available to us
                             //For .dgn
-                            foreach (string install in tempListdgn)
+                            foreach (string entry in tempListdgn)
                             {
-                                string tempPath;
-                                string[] tempStrdgn = install.Split('~');
-                                string temppath2 = tempStrdgn[0];
-                                tempPath = tempLocalFiles[Convert.ToInt32(tempStrdgn[1])];
+                                string[] entryParts = entry.Split('~');
+                                string sheetFile = entryParts[0];
 
                                 //Get the files display name
-                                string tempName = temppath2.Substring(dialogvalue[1].Length, temppath2.Length - dialogvalue[1].Length);
+                                string tempName = sheetFile.Substring(dialogvalue[1].Length, sheetFile.Length - dialogvalue[1].Length);
                                 //Enter the values into the database (sheet)
                                 MyGlobals.SHList.Add(new Sheet("", tempName, "", ""));
                             }
@@ -677,15 +662,13 @@ namespace Project_Indexer
                     //Enter the .dwg files that were not read through Microstation
                     if (!dwgFilesHandled && tempListdwg.Count > 0)
                     {
-                        foreach (string install in tempListdwg)
+                        foreach (string entry in tempListdwg)
                         {
 
-                            string[] tempStrdgn = install.Split('~');
-                            string tempPath;
-                            string temppath2 = tempStrdgn[0];
-                            tempPath = tempLocalFiles[Convert.ToInt32(tempStrdgn[1])];
+                            string[] entryParts = entry.Split('~');
+                            string sheetFile = entryParts[0];
                             //Get the files display name
-                            string tempName = temppath2.Substring(dialogvalue[1].Length, temppath2.Length - dialogvalue[1].Length);
+                            string tempName = sheetFile.Substring(dialogvalue[1].Length, sheetFile.Length - dialogvalue[1].Length);
 
                             //Enter the values into the database (sheet)
                             MyGlobals.SHList.Add(new Sheet("", tempName, "", ""));
@@ -693,7 +676,7 @@ namespace Project_Indexer
                     }
                 }
                 //Start the process to interface and get updated information for the excel file
-                this.updateProcessBar(2, string.Format("Setting up excel..."));
+                this.updateProcessBar(2, "Setting up excel...");
                 //Check for create new excel or update existing excel
                 if (dialogvalue[6] == "False")
                 {
@@ -710,7 +693,7 @@ namespace Project_Indexer
                         var value = GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "CreateNewIndex");
                         // The post is started without being awaited, so the index is never held up
                         // by the analytics call and its failures are not seen.
-                        var result = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", value).ConfigureAwait(false);
+                        MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", value).ConfigureAwait(false);
                     }
                     System.Windows.Application.Current.Dispatcher.Invoke(() =>
                     {
@@ -739,7 +722,7 @@ namespace Project_Indexer
                     if (GAsend)
                     {
                         var value = GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "UpdateExistingIndex");
-                        var result = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", value).ConfigureAwait(false);
+                        MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", value).ConfigureAwait(false);
                     }
 
 
@@ -787,7 +770,7 @@ namespace Project_Indexer
                             // Opening through ProjectWise starts Excel from outside. The 5 second
                             // wait assumes the workbook has appeared by then; otherwise the
                             // by-name lookup returns null and Parent throws.
-                            bool result = ODOTPWWrappers.PWWrappers.aaApi_OpenDocument(MyGlobals.selectedFileProjID, MyGlobals.selectedFileDocID, false);
+                            ODOTPWWrappers.PWWrappers.aaApi_OpenDocument(MyGlobals.selectedFileProjID, MyGlobals.selectedFileDocID, false);
                             System.Threading.Thread.Sleep(5000);
 
                             System.Windows.Application.Current.Dispatcher.Invoke(() =>
@@ -860,7 +843,7 @@ namespace Project_Indexer
                         //Get the process status marked appropriately
                         if (dialogvalue[5] == "True")
                         {
-                            this.updateProcessBar(2, string.Format("Pulling in existing file descriptions..."));
+                            this.updateProcessBar(2, "Pulling in existing file descriptions...");
                             Methods.pullinDesc();
                         }
                     }
