@@ -254,7 +254,7 @@ namespace Project_Indexer
 
             string folderName = null;
             bool checkgo = false;
-            bool isProjectWise = false;
+            bool hasFolderPath = false;
 
             //pw stuff
             //checkgo true means all is good, if false run the normal folder function.
@@ -317,9 +317,9 @@ namespace Project_Indexer
 
                 if (MyGlobals.isPWLogedIn == true)
                 {
-                    StringBuilder returnValue = new StringBuilder(1024);
-                    returnValue.Append("Select a PID folder");
-                    int projectID = ODOTPWWrappers.PWWrappers.aaApi_SelectProjectDlg(selfHandle, returnValue, 0);
+                    StringBuilder dialogTitle = new StringBuilder(1024);
+                    dialogTitle.Append("Select a PID folder");
+                    int projectID = ODOTPWWrappers.PWWrappers.aaApi_SelectProjectDlg(selfHandle, dialogTitle, 0);
 
                     // 0 or IDABORT means the dialog was cancelled or failed. In that case checkgo
                     // stays false and the local folder dialog is offered instead.
@@ -331,19 +331,19 @@ namespace Project_Indexer
                         MyGlobals.selectedProjID = projectID;
                         folderName = ODOTPWWrappers.PWHelpers.getPWFolderAddress(MyGlobals.selectedProjID);
                         // When the ProjectWise address cannot be resolved, the label falls back to
-                        // "pw:<id>". isProjectWise stays false, so the PID parsing below is
+                        // "pw:<id>". hasFolderPath stays false, so the PID parsing below is
                         // skipped and the search button is not enabled by this path.
                         if (folderName == null)
                         {
                             lbltxtDir.Text = "pw:" + MyGlobals.selectedProjID.ToString();
                             checkgo = true;
-                            isProjectWise = false;
+                            hasFolderPath = false;
                         }
                         else
                         {
                             lbltxtDir.Text = folderName;
                             checkgo = true;
-                            isProjectWise = true;
+                            hasFolderPath = true;
                         }
                     }
                 }
@@ -373,14 +373,11 @@ namespace Project_Indexer
                     // then does not seed its document dialog with this project.
                     MyGlobals.selectedProjID = -1;
                     checkgo = true;
-                    // Despite the name, isProjectWise is also set true for a plain local folder.
-                    // In this method the flag means "a usable folder path was obtained", not "came
-                    // from ProjectWise".
-                    isProjectWise = true;
+                    hasFolderPath = true;
                 }
             }
 
-            if (checkgo == true && isProjectWise == true)
+            if (checkgo == true && hasFolderPath == true)
             {
                 try
                 {
@@ -465,7 +462,7 @@ namespace Project_Indexer
 
             string fileName = null;
             bool checkgo = false;
-            bool isProjectWise = false;
+            bool hasIndexFile = false;
 
             //pw stuff
             //checkgo true means all is good, if false run the normal folder function.
@@ -527,9 +524,9 @@ namespace Project_Indexer
                     // cancels. Only a wrong file name causes a repeat.
                     while (true)
                     {
-                        StringBuilder returnValue = new StringBuilder(1024);
-                        returnValue.Append(".xls");
-                        int extensionApp = ODOTPWWrappers.PWWrappers.aaApi_GetFExtensionApplication(returnValue);
+                        StringBuilder extension = new StringBuilder(1024);
+                        extension.Append(".xls");
+                        int extensionApp = ODOTPWWrappers.PWWrappers.aaApi_GetFExtensionApplication(extension);
                         int projectID = -1;
                         int DocumentID = -1;
 
@@ -558,9 +555,9 @@ namespace Project_Indexer
                             }
                         }
 
-                        StringBuilder returnValue2 = new StringBuilder(1024);
-                        returnValue2.Append("Select Project Index Excel File");
-                        int selectResult = ODOTPWWrappers.PWWrappers.aaApi_SelectDocumentDlg(selfHandle, returnValue2,
+                        StringBuilder dialogTitle = new StringBuilder(1024);
+                        dialogTitle.Append("Select Project Index Excel File");
+                        int selectResult = ODOTPWWrappers.PWWrappers.aaApi_SelectDocumentDlg(selfHandle, dialogTitle,
                             extensionApp, ref projectID, ref DocumentID);
 
                         if (selectResult == (int) ODOTPWWrappers.PWConstants.IDOK)
@@ -576,27 +573,27 @@ namespace Project_Indexer
                                 lbltxtFile.Text = "pw:" + MyGlobals.selectedFileProjID.ToString() + "_" +
                                                   MyGlobals.selectedFileDocID.ToString();
                                 checkgo = true;
-                                isProjectWise = false;
+                                hasIndexFile = false;
                                 break;
                             }
                             else
                             {
-                                StringBuilder returnValue3 = new StringBuilder(1024);
-                                bool getFileWasGood =
+                                StringBuilder docFileName = new StringBuilder(1024);
+                                bool isFileNameRead =
                                     ODOTPWWrappers.PWWrappers.aaApi_GetDocumentFileName(MyGlobals.selectedFileProjID,
-                                        MyGlobals.selectedFileDocID, returnValue3, 1024);
+                                        MyGlobals.selectedFileDocID, docFileName, 1024);
 
-                                if (getFileWasGood)
+                                if (isFileNameRead)
                                 {
-                                    string getFileName = returnValue3.ToString();
+                                    string indexFileName = docFileName.ToString();
                                     // Both checks are case-insensitive because of ToUpper. ".XLS"
                                     // also matches ".xlsx" and ".xlsm".
-                                    if (getFileName.ToUpper().Contains(".XLS") &&
-                                        getFileName.ToUpper().Contains("PROJECTINDEX"))
+                                    if (indexFileName.ToUpper().Contains(".XLS") &&
+                                        indexFileName.ToUpper().Contains("PROJECTINDEX"))
                                     {
                                         lbltxtFile.Text = fileName;
                                         checkgo = true;
-                                        isProjectWise = true;
+                                        hasIndexFile = true;
                                         break;
                                     }
                                     else
@@ -610,7 +607,7 @@ namespace Project_Indexer
                                     lbltxtFile.Text = "pw:" + MyGlobals.selectedFileProjID.ToString() + "_" +
                                                       MyGlobals.selectedFileDocID.ToString();
                                     checkgo = true;
-                                    isProjectWise = false;
+                                    hasIndexFile = false;
                                     break;
                                 }
                             }
@@ -653,7 +650,7 @@ namespace Project_Indexer
                             fileName = openDialog.FileName;
                             lbltxtFile.Text = fileName;
                             checkgo = true;
-                            isProjectWise = true;
+                            hasIndexFile = true;
 
                             // Resetting to -1 keeps a later ProjectWise dialog from reopening at a
                             // document that no longer matches the label.
@@ -667,20 +664,20 @@ namespace Project_Indexer
                             MessageBox.Show("You must select an Excel file that contains ProjectIndex in the name!");
                             fileName = null;
                             checkgo = false;
-                            isProjectWise = false;
+                            hasIndexFile = false;
                         }
                     }
                     else
                     {
                         fileName = null;
                         checkgo = false;
-                        isProjectWise = false;
+                        hasIndexFile = false;
                         break;
                     }
                 }
             }
 
-            if (checkgo == true && isProjectWise == true)
+            if (checkgo == true && hasIndexFile == true)
             {
                 // Search is enabled only when both a folder and a file are set. The folder is
                 // recognised by comparing against the exact placeholder text, so changing that
@@ -699,18 +696,17 @@ namespace Project_Indexer
         {
             //call PW function to get the current pw session
             uint pwSession = 0;
-            bool getSessionValue;
             if (MyGlobals.isPWLogedIn)
             {
-                getSessionValue = ODOTPWWrappers.PWWrappers.aaApi_GetCurrentSession(ref pwSession);
+                ODOTPWWrappers.PWWrappers.aaApi_GetCurrentSession(ref pwSession);
             }
 
             //build the string
             string new_value = "";
             string keep_value = "";
             string use_model_desc_value = "";
-            string useZip_value = "";
-            string county_pidValue = "";
+            string useExcel_value = "";
+            string zip_value = "";
 
             if (OptionNew.IsChecked == true)
             {
@@ -739,31 +735,30 @@ namespace Project_Indexer
                 use_model_desc_value = "False";
             }
 
-            // This reads OptionUpdate.IsEnabled, not OptionZip.IsChecked. It is false only when
-            // the start-up check found no Excel, so the field passed as the zip flag tracks Excel
-            // availability. The next field carries whether ZIP mode is checked.
+            // OptionUpdate is disabled only when the start-up check found no Excel, so this flag
+            // tells whether Excel is used.
             if (OptionUpdate.IsEnabled == true)
             {
-                useZip_value = "True";
+                useExcel_value = "True";
             }
             else
             {
-                useZip_value = "False";
+                useExcel_value = "False";
             }
 
             if (OptionZip.IsChecked == true)
             {
-                county_pidValue = "True";
+                zip_value = "True";
             }
             else
             {
-                county_pidValue = "False";
+                zip_value = "False";
             }
 
             //run the search function
             //build the string
             string pidvalue = null;
-            string checkpidvalue = null;
+            string countyValue = null;
             // When no PID was looked up, the fixed text "PID" is sent, and "CTY" below stands in
             // for the county. The receiver gets "CTY-PID" in that slot rather than an empty one.
             if (txtRealPIDValue.Text.Length > 0)
@@ -777,24 +772,24 @@ namespace Project_Indexer
 
             if (txtMainCounty.Text.Length > 0)
             {
-                checkpidvalue = txtMainCounty.Text;
+                countyValue = txtMainCounty.Text;
             }
             else
             {
-                checkpidvalue = "CTY";
+                countyValue = "CTY";
             }
 
 
             // Fields are joined with "~" in a fixed order: new flag, folder, folder name, project
-            // name, index file, keep flag, zip flag, county flag, session, county-PID pair,
+            // name, index file, keep flag, Excel flag, zip flag, session, county-PID pair,
             // model-description flag. The receiver splits by position, so inserting, removing or
             // reordering a field shifts every later one. A "~" typed into the project name or
             // present in a path also splits into an extra field. Example:
             // "True~C:\P\12345_A~12345_A~Road~C:\P\ProjectIndex.xlsx~False~True~False~0~CTY-PID~True".
             string dialogValues = new_value + "~" + lbltxtDir.Text + "~" + lbltxtPIDValue.Text + "~" +
                                   txtProjName.Text + "~" +
-                                  lbltxtFile.Text + "~" + keep_value + "~" + useZip_value + "~" + county_pidValue + "~" +
-                                  pwSession.ToString() + "~" + checkpidvalue + "-" + pidvalue + "~" + use_model_desc_value;
+                                  lbltxtFile.Text + "~" + keep_value + "~" + useExcel_value + "~" + zip_value + "~" +
+                                  pwSession.ToString() + "~" + countyValue + "-" + pidvalue + "~" + use_model_desc_value;
             // The worker gets one string, not control references, because WPF controls may only be
             // touched from the UI thread. Progress must come back through updateProcessBar, which
             // marshals onto the dispatcher.
