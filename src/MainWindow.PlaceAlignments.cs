@@ -68,44 +68,44 @@ namespace Project_Indexer
                     return;
                 }
 
-                dynamic an;
+                dynamic worksheet;
 
                 //get alignments worksheet
                 try
                 {
                     // This throws if the workbook has been closed since it was opened, which is
                     // reported to the user as a closed file.
-                    an = MyGlobals.xlWorkBook.Sheets["Alignments"];
+                    worksheet = MyGlobals.xlWorkBook.Sheets["Alignments"];
                 }
                 catch
                 {
                     System.Windows.MessageBox.Show("Project Index Excel file was closed! Can not place any data to excel file!" );
                     return;
                 }
-                dynamic @as;
-                var sheetIndex = 1;
+                dynamic table;
+                var tableIndex = 1;
                 // ListObjects is 1-based, so the loop runs from 1 to Count inclusive.
-                while (sheetIndex <= an.ListObjects.Count)
+                while (tableIndex <= worksheet.ListObjects.Count)
                 {
 
                     // Only the first table named "Alignments" is filled, because the break below
                     // ends the search.
-                    if (an.ListObjects[sheetIndex].Name == "Alignments")
+                    if (worksheet.ListObjects[tableIndex].Name == "Alignments")
                     {
                         //table found 
 
-                        @as = an.ListObjects[sheetIndex];
+                        table = worksheet.ListObjects[tableIndex];
 
                         //check if user wants to clear and replace or append alignments
                         if (optionAlignPlace.IsChecked == true)
                         {
                             //send analytics data, if checked
-                            if ((GA.GAMethods.sendAnalyticsCheck() == true))
+                            if (GA.GAMethods.sendAnalyticsCheck())
                             {
                                 var contentHTTP = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "PlaceAlign");
                                 // The post is not awaited, so placing the data never waits for the
                                 // analytics call or fails because of it.
-                                var results = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", contentHTTP).ConfigureAwait(false);
+                                MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", contentHTTP).ConfigureAwait(false);
                             }
 
                             //set up a new dataset to export
@@ -124,35 +124,35 @@ namespace Project_Indexer
                             }
 
                             //Check data resides in table     
-                            if (@as.DataBodyRange != null)
+                            if (table.DataBodyRange != null)
                             {
                                 // After the delete the table keeps only its header, so the resize
                                 // below counts the header row plus the data rows.
-                                @as.DataBodyRange.Delete(); //delete existing items  
+                                table.DataBodyRange.Delete(); //delete existing items  
                             }
 
                             //Add new data
                             if (tmpAlign.GetLength(0) > 1)
-                                @as.Resize(@as.Range.Resize[tmpAlign.GetLength(0) + 1, 8]);
+                                table.Resize(table.Range.Resize[tmpAlign.GetLength(0) + 1, 8]);
                             else
-                                @as.Resize(@as.Range.Resize[tmpAlign.GetLength(0) + 2, 8]);
+                                table.Resize(table.Range.Resize[tmpAlign.GetLength(0) + 2, 8]);
 
                             // The whole array is written in one COM call, with one row per
                             // selected alignment and columns A to H in the order filled above.
-                            an.Range[@as.DataBodyRange.Cells[1, 1], @as.DataBodyRange.Cells[tmpAlign.GetLength(0), 8]] = tmpAlign;
+                            worksheet.Range[table.DataBodyRange.Cells[1, 1], table.DataBodyRange.Cells[tmpAlign.GetLength(0), 8]] = tmpAlign;
                         }
                         else
                         {
                             //send analytics data, if checked
-                            if ((GA.GAMethods.sendAnalyticsCheck() == true))
+                            if (GA.GAMethods.sendAnalyticsCheck())
                             {
                                 var contentHTTP = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "AppendAlign");
-                                var results = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", contentHTTP).ConfigureAwait(false);
+                                MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", contentHTTP).ConfigureAwait(false);
                             }
 
                             //appending items
 
-                            dynamic ListRows = @as.ListRows;
+                            dynamic ListRows = table.ListRows;
                             int itemRow = 0;
                             List<string> align_file = new List<string>();
                             // This scans upward to find the last row whose column A has a value.
@@ -176,8 +176,8 @@ namespace Project_Indexer
                             }
 
                             //find duplicate rows in csv
-                            int dupeRow = -1;
-                            // The array is sized for every selected item. Only the first dupeRow +
+                            int lastNewIndex = -1;
+                            // The array is sized for every selected item. Only the first lastNewIndex +
                             // 1 rows get filled, and only those rows fit the target range.
                             string[,] addAlign = new string[dgridAlignments.SelectedItems.Count, 8];
 
@@ -187,56 +187,56 @@ namespace Project_Indexer
 
                                 if (valFound == null)
                                 {
-                                    // dupeRow is the index of the last filled row, so the number
-                                    // of new rows is dupeRow + 1. Repeats inside the selection
+                                    // lastNewIndex is the index of the last filled row, so the number
+                                    // of new rows is lastNewIndex + 1. Repeats inside the selection
                                     // itself are not filtered out.
-                                    dupeRow++;
-                                    addAlign[dupeRow, 0] = SelectedAlign[iExp].Align_FileName;
-                                    addAlign[dupeRow, 1] = SelectedAlign[iExp].Align_Name;
-                                    addAlign[dupeRow, 2] = SelectedAlign[iExp].Align_HorType;
-                                    addAlign[dupeRow, 3] = SelectedAlign[iExp].Align_HorName;
-                                    addAlign[dupeRow, 4] = SelectedAlign[iExp].Align_VertExNameValue;
-                                    addAlign[dupeRow, 5] = SelectedAlign[iExp].Align_VertProNameValue;
-                                    addAlign[dupeRow, 6] = SelectedAlign[iExp].Align_ReportName;
-                                    addAlign[dupeRow, 7] = SelectedAlign[iExp].Align_Desc;
+                                    lastNewIndex++;
+                                    addAlign[lastNewIndex, 0] = SelectedAlign[iExp].Align_FileName;
+                                    addAlign[lastNewIndex, 1] = SelectedAlign[iExp].Align_Name;
+                                    addAlign[lastNewIndex, 2] = SelectedAlign[iExp].Align_HorType;
+                                    addAlign[lastNewIndex, 3] = SelectedAlign[iExp].Align_HorName;
+                                    addAlign[lastNewIndex, 4] = SelectedAlign[iExp].Align_VertExNameValue;
+                                    addAlign[lastNewIndex, 5] = SelectedAlign[iExp].Align_VertProNameValue;
+                                    addAlign[lastNewIndex, 6] = SelectedAlign[iExp].Align_ReportName;
+                                    addAlign[lastNewIndex, 7] = SelectedAlign[iExp].Align_Desc;
                                 }
                             }
 
                             //stop if no new alignments to add
-                            if (dupeRow == -1) break;
+                            if (lastNewIndex == -1) break;
 
                             //Check data resides in table     
-                            if (dupeRow + 1 > 1 || itemRow > 0)
+                            if (lastNewIndex + 1 > 1 || itemRow > 0)
                             {
-                                // For example, with 3 filled rows and 2 new alignments (dupeRow
+                                // For example, with 3 filled rows and 2 new alignments (lastNewIndex
                                 // 1), the table becomes 2 + 3 + 1 = 6 rows: the header plus 5 data
                                 // rows.
-                                @as.Resize(@as.Range.Resize[dupeRow + 1 + itemRow + 1, 8]);
+                                table.Resize(table.Range.Resize[lastNewIndex + 1 + itemRow + 1, 8]);
                             }
                             else
                             {
-                                @as.Resize(@as.Range.Resize[dupeRow + 1 + itemRow + 2, 8]);
+                                table.Resize(table.Range.Resize[lastNewIndex + 1 + itemRow + 2, 8]);
                             }
                             // New rows start directly below the last filled row, so any empty rows
                             // in between are overwritten.
-                            an.Range[@as.DataBodyRange.Cells[itemRow + 1, 1], @as.DataBodyRange.Cells[dupeRow + 1 + itemRow, 8]] = addAlign;
+                            worksheet.Range[table.DataBodyRange.Cells[itemRow + 1, 1], table.DataBodyRange.Cells[lastNewIndex + 1 + itemRow, 8]] = addAlign;
                             
                         }
                         // This ends the table search once the table has been handled.
                         break;
                     }
-                    ++sheetIndex;
+                    ++tableIndex;
                 }
            
                 // AutoFit also runs when no table named "Alignments" exists, or when there was
                 // nothing new to append.
-                an.Columns["A:H"].AutoFit();
+                worksheet.Columns["A:H"].AutoFit();
 
                 //Clean up
-                an.Activate();
+                worksheet.Activate();
 
                 //final cleanup
-                Marshal.ReleaseComObject(an);
+                Marshal.ReleaseComObject(worksheet);
             }
         }
         #endregion

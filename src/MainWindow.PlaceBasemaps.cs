@@ -77,14 +77,14 @@ namespace Project_Indexer
                 }
 
                 
-                int i_1 = 1;
+                int tableIndex = 1;
                 dynamic loTable;
                 // ListObjects is 1-based in Excel, so the scan runs from 1 to Count inclusive.
-                while (i_1 <= sheetCurr.ListObjects.Count)
+                while (tableIndex <= sheetCurr.ListObjects.Count)
                 {
-                    if (sheetCurr.ListObjects[i_1].Name == "Basemaps")
+                    if (sheetCurr.ListObjects[tableIndex].Name == "Basemaps")
                     {
-                        loTable = sheetCurr.ListObjects[i_1];
+                        loTable = sheetCurr.ListObjects[tableIndex];
                         // Checked means replace: the existing body is deleted and the table is
                         // rebuilt from the selection alone.
                         if (optionBMPlace.IsChecked == true)
@@ -93,7 +93,7 @@ namespace Project_Indexer
                             if (analyticsEnabled)
                             {
                                 HttpContent formattedValuesTest = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "PlaceBM");
-                                var analyticsTest = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", formattedValuesTest).ConfigureAwait(false);
+                                MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", formattedValuesTest).ConfigureAwait(false);
                             }
                             // Rows of this array follow the order of SelectedBM, which was taken
                             // from the same selection.
@@ -130,10 +130,10 @@ namespace Project_Indexer
                         if (analyticsEnabled2)
                         {
                             HttpContent formattedValuesTest2 = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "AppendBM");
-                            var analyticsTest = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", formattedValuesTest2).ConfigureAwait(false);
+                            MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", formattedValuesTest2).ConfigureAwait(false);
                         }
                         var bmValues = loTable.ListRows;
-                        int BMsPlacedLastRun = 0;
+                        int lastFilledRow = 0;
                         //a list is created to store basemap names
                         List<string> listBMNames = new List<string>();
                         //countdown from total count of rows in the loTable to find the last filled row
@@ -144,7 +144,7 @@ namespace Project_Indexer
                             // how many rows the append starts after.
                             if (bmValues[countDownList].Range.Cells[1, 1].Value != null)
                             {
-                                BMsPlacedLastRun = countDownList;
+                                lastFilledRow = countDownList;
                                 break;
                             }
                         }
@@ -160,8 +160,8 @@ namespace Project_Indexer
                         }
 
                         // Holds the last filled index of newBasemapList, so -1 means nothing new
-                        // was found and count + 1 is the number of new rows.
-                        int count = -1;
+                        // was found and lastNewIndex + 1 is the number of new rows.
+                        int lastNewIndex = -1;
 
                         // Sized for every selected item, so any rows left unused as duplicates
                         // stay null and fall outside the written range.
@@ -172,39 +172,39 @@ namespace Project_Indexer
                             string FoundString = listBMNames.FirstOrDefault(o => o == SelectedBM[x].BM_FileName);
                             if (FoundString == null)
                             {
-                                count = count + 1;
-                                newBasemapList[count, 0] = SelectedBM[x].BM_FileName;
-                                newBasemapList[count, 1] = SelectedBM[x].BM_Desc;
+                                lastNewIndex = lastNewIndex + 1;
+                                newBasemapList[lastNewIndex, 0] = SelectedBM[x].BM_FileName;
+                                newBasemapList[lastNewIndex, 1] = SelectedBM[x].BM_Desc;
                             }
                         }
 
-                        if (count == -1)
+                        if (lastNewIndex == -1)
                         {
 
                             // Every selected file is already listed, so the table is left as it
                             // is.
                             break;
                         }
-                        if (count + 1 > 1 || BMsPlacedLastRun > 0)
+                        if (lastNewIndex + 1 > 1 || lastFilledRow > 0)
                         {
                             // Height is header + existing filled rows + new rows, e.g. 4 placed
                             // and 2 new give 7.
-                            loTable.Resize(loTable.Range.Resize[count + 1 + BMsPlacedLastRun + 1, 2]);
+                            loTable.Resize(loTable.Range.Resize[lastNewIndex + 1 + lastFilledRow + 1, 2]);
                         }
                         else
                         {
                             // Only reached with one new row on an empty table, and it adds one
                             // spare row as in the replace branch.
-                            loTable.Resize(loTable.Range.Resize[count + 1 + BMsPlacedLastRun + 2, 2]);
+                            loTable.Resize(loTable.Range.Resize[lastNewIndex + 1 + lastFilledRow + 2, 2]);
                         }
                         
 
                         // Writes starting at the first row after the last filled one; the array is
-                        // larger than the target, so only its first count + 1 rows land.
-                        sheetCurr.Range[loTable.DataBodyRange.Cells[BMsPlacedLastRun + 1, 1], loTable.DataBodyRange.Cells[count + 1 + BMsPlacedLastRun, 2]] = newBasemapList;
+                        // larger than the target, so only its first lastNewIndex + 1 rows land.
+                        sheetCurr.Range[loTable.DataBodyRange.Cells[lastFilledRow + 1, 1], loTable.DataBodyRange.Cells[lastNewIndex + 1 + lastFilledRow, 2]] = newBasemapList;
                         break;
                     }
-                    i_1 = i_1 + 1;
+                    tableIndex = tableIndex + 1;
                 }
 
                 sheetCurr.Columns["A:B"].AutoFit();

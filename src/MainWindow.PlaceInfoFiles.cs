@@ -39,7 +39,7 @@ namespace Project_Indexer
 
                 try
                 {
-                    List<Info> infoList = dgridInfo.SelectedItems.Cast<Info>().ToList();
+                    dgridInfo.SelectedItems.Cast<Info>().ToList();
                 }
                 catch
                 {
@@ -84,7 +84,7 @@ namespace Project_Indexer
                     if (wsIndex.ListObjects[i].Name == "InfoFiles")
                     {
                         dynamic lo = wsIndex.ListObjects[i];
-                        int lrBlank;
+                        int lastFilledRow;
                         if (optionInfoPlace.IsChecked == true)
                         {
                             if (GAMethods.sendAnalyticsCheck())
@@ -129,17 +129,17 @@ namespace Project_Indexer
                             }
 
                             dynamic listRows = lo.ListRows;
-                            lrBlank = 0;
+                            lastFilledRow = 0;
                             List<string> skipNames = new List<string>();
                             // Scans upward for the last row whose first cell is filled, so
                             // appended rows go straight after the last real entry rather than
-                            // after trailing blank rows. If every row is blank, lrBlank stays 0
+                            // after trailing blank rows. If every row is blank, lastFilledRow stays 0
                             // and writing starts at body row 1.
-                            for (int k = (int)listRows.Count; k >= 1; k--)
+                            for (int k = listRows.Count; k >= 1; k--)
                             {
                                 if (listRows[k].Range.Cells[1, 1].Value != null)
                                 {
-                                    lrBlank = k;
+                                    lastFilledRow = k;
                                     break;
                                 }
                             }
@@ -153,41 +153,41 @@ namespace Project_Indexer
                                     skipNames.Add(listRows[j].Range.Cells[1, 1].Value);
                                 }
                             }
-                            int newCount = -1;
+                            int lastNewIndex = -1;
                             string[,] sArray = new string[dgridInfo.SelectedItems.Count, 2];
                             for (int x = 0; x <= dgridInfo.SelectedItems.Count - 1; x++)
                             {
-                                string y = skipNames.FirstOrDefault(o => o == SelectedInfo[x].Info_FileName);
-                                if (y == null)
+                                string found = skipNames.FirstOrDefault(o => o == SelectedInfo[x].Info_FileName);
+                                if (found == null)
                                 {
-                                    newCount = newCount + 1;
-                                    sArray[newCount, 0] = SelectedInfo[x].Info_FileName;
-                                    sArray[newCount, 1] = SelectedInfo[x].Info_Desc;
+                                    lastNewIndex = lastNewIndex + 1;
+                                    sArray[lastNewIndex, 0] = SelectedInfo[x].Info_FileName;
+                                    sArray[lastNewIndex, 1] = SelectedInfo[x].Info_Desc;
                                 }
                             }
 
                             // A value of -1 means every selected file is already listed. Breaking
                             // here leaves the table unchanged but still autofits and activates the
                             // sheet.
-                            if (newCount == -1)
+                            if (lastNewIndex == -1)
                             {
                                 break;
                             }
-                            if (newCount + 1 > 1 || lrBlank > 0)
+                            if (lastNewIndex + 1 > 1 || lastFilledRow > 0)
                             {
-                                // The new size is header + existing rows + new rows. For lrBlank =
+                                // The new size is header + existing rows + new rows. For lastFilledRow =
                                 // 4 and 2 new names, the table becomes 7 rows.
-                                lo.Resize(lo.Range.Resize[newCount + 1 + lrBlank + 1, 2]);
+                                lo.Resize(lo.Range.Resize[lastNewIndex + 1 + lastFilledRow + 1, 2]);
                             }
                             else
                             {
-                                lo.Resize(lo.Range.Resize[newCount + 1 + lrBlank + 2, 2]);
+                                lo.Resize(lo.Range.Resize[lastNewIndex + 1 + lastFilledRow + 2, 2]);
                             }
                             // Writing the whole string array in one range assignment is a single
-                            // COM call instead of one per cell. Only the first newCount + 1 rows
+                            // COM call instead of one per cell. Only the first lastNewIndex + 1 rows
                             // of sArray are filled, and the target range is exactly that many rows
                             // long, so the unused tail of the array is never written.
-                            wsIndex.Range[lo.DataBodyRange.Cells[lrBlank + 1, 1], lo.DataBodyRange.Cells[newCount + 1 + lrBlank, 2]] = sArray;
+                            wsIndex.Range[lo.DataBodyRange.Cells[lastFilledRow + 1, 1], lo.DataBodyRange.Cells[lastNewIndex + 1 + lastFilledRow, 2]] = sArray;
                         }
                         break;
                     }

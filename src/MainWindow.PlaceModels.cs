@@ -21,7 +21,7 @@ namespace Project_Indexer
     public partial class MainWindow : Window, System.Windows.Forms.IMessageFilter
     {
 
-        #region Facility List Toolbox
+        #region ModelPlacement
         /// <summary>
         /// Writes the selected models into the "Model3DFiles" table on the "3D Models" sheet,
         /// either replacing its rows or appending only file names not already listed. Does nothing
@@ -75,21 +75,21 @@ namespace Project_Indexer
                     return;
                 }
 
-                dynamic listObjectLastColumn = null;
-                int indexLastColumn = 1;
+                dynamic table = null;
+                int tableIndex = 1;
 
                 // Excel collections are 1-based, so the search runs from 1 to Count inclusive.
-                while (indexLastColumn <= xlWorkSheet3d.ListObjects.Count)
+                while (tableIndex <= xlWorkSheet3d.ListObjects.Count)
                 {
-                    if (xlWorkSheet3d.ListObjects[indexLastColumn].Name == "Model3DFiles")
+                    if (xlWorkSheet3d.ListObjects[tableIndex].Name == "Model3DFiles")
                     {
-                        listObjectLastColumn = xlWorkSheet3d.ListObjects[indexLastColumn];
+                        table = xlWorkSheet3d.ListObjects[tableIndex];
                         break;
                     }
-                    indexLastColumn = indexLastColumn + 1;
+                    tableIndex = tableIndex + 1;
                 }
 
-                if (listObjectLastColumn != null)
+                if (table != null)
                 {
                     if (optionModelPlace.IsChecked == true)
                     {
@@ -107,24 +107,24 @@ namespace Project_Indexer
                             files[i, 1] = SelectedModel[i].Model_Desc;
                         }
 
-                        if (listObjectLastColumn.DataBodyRange != null)
+                        if (table.DataBodyRange != null)
                         {
-                            listObjectLastColumn.DataBodyRange.Delete();
+                            table.DataBodyRange.Delete();
                         }
                         // The table is sized as header plus rows. A single model gets one extra
                         // row, so 1 model resizes to 3 rows and 3 models resize to 4.
                         if (files.GetLength(0) > 1)
                         {
-                            listObjectLastColumn.Resize(listObjectLastColumn.Range.Resize[files.GetLength(0) + 1, 2]);
+                            table.Resize(table.Range.Resize[files.GetLength(0) + 1, 2]);
                         }
                         else
                         {
-                            listObjectLastColumn.Resize(listObjectLastColumn.Range.Resize[files.GetLength(0) + 2, 2]);
+                            table.Resize(table.Range.Resize[files.GetLength(0) + 2, 2]);
                         }
 
                         // Writes the whole 2D array to the block in one call. Column 1 is the file
                         // name and column 2 the description.
-                        xlWorkSheet3d.Range[listObjectLastColumn.DataBodyRange.Cells[1, 1], listObjectLastColumn.DataBodyRange.Cells[files.GetLength(0), 2]] = files;
+                        xlWorkSheet3d.Range[table.DataBodyRange.Cells[1, 1], table.DataBodyRange.Cells[files.GetLength(0), 2]] = files;
                     }
                     else
                     {
@@ -134,8 +134,8 @@ namespace Project_Indexer
                             var analytics = GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "AppendModel");
                             MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", analytics).ConfigureAwait(false);
                         }
-                        dynamic listRows = listObjectLastColumn.ListRows;
-                        int listObjectLastColumnValue = 0;
+                        dynamic listRows = table.ListRows;
+                        int lastFilledRow = 0;
                         List<string> filesFound = new List<string>();
                         // Scans from the bottom up for the last row with a file name. Rows after
                         // it are overwritten by the append.
@@ -143,7 +143,7 @@ namespace Project_Indexer
                         {
                             if (listRows[i].Range.Cells[1, 1].Value != null)
                             {
-                                listObjectLastColumnValue = i;
+                                lastFilledRow = i;
 
                                 break;
                             }
@@ -162,15 +162,15 @@ namespace Project_Indexer
                         int newModelIndex = -1;
                         // Sized for every selected item, so unused trailing rows stay null. Only
                         // the first newModelIndex + 1 rows are written.
-                        string[,] filesToCheck = new string[dgridModels.SelectedItems.Count, 2];
+                        string[,] newFiles = new string[dgridModels.SelectedItems.Count, 2];
                         for (int i = 0; i <= dgridModels.SelectedItems.Count - 1; i++)
                         {
                             string findFile = filesFound.FirstOrDefault(o => o == SelectedModel[i].Model_FileName);
                             if (findFile == null)
                             {
                                 newModelIndex = newModelIndex + 1;
-                                filesToCheck[newModelIndex, 0] = SelectedModel[i].Model_FileName;
-                                filesToCheck[newModelIndex, 1] = SelectedModel[i].Model_Desc;
+                                newFiles[newModelIndex, 0] = SelectedModel[i].Model_FileName;
+                                newFiles[newModelIndex, 1] = SelectedModel[i].Model_Desc;
                             }
                         }
 
@@ -179,17 +179,17 @@ namespace Project_Indexer
                             // The same extra row as in replace mode is added only when the table
                             // holds no names and just one model is new. For example, 2 existing
                             // plus 1 new resizes to 1 + 2 + 1 = 4 rows.
-                            if (newModelIndex + 1 > 1 || listObjectLastColumnValue > 0)
+                            if (newModelIndex + 1 > 1 || lastFilledRow > 0)
                             {
-                                listObjectLastColumn.Resize(listObjectLastColumn.Range.Resize[newModelIndex + 1 + listObjectLastColumnValue + 1, 2]);
+                                table.Resize(table.Range.Resize[newModelIndex + 1 + lastFilledRow + 1, 2]);
                             }
                             else
                             {
-                                listObjectLastColumn.Resize(listObjectLastColumn.Range.Resize[newModelIndex + 1 + listObjectLastColumnValue + 2, 2]);
+                                table.Resize(table.Range.Resize[newModelIndex + 1 + lastFilledRow + 2, 2]);
                             }
                             // Writing begins just below the last filled row. A 2-row target takes
-                            // only the first 2 rows of filesToCheck.
-                            xlWorkSheet3d.Range[listObjectLastColumn.DataBodyRange.Cells[listObjectLastColumnValue + 1, 1], listObjectLastColumn.DataBodyRange.Cells[newModelIndex + 1 + listObjectLastColumnValue, 2]] = filesToCheck;
+                            // only the first 2 rows of newFiles.
+                            xlWorkSheet3d.Range[table.DataBodyRange.Cells[lastFilledRow + 1, 1], table.DataBodyRange.Cells[newModelIndex + 1 + lastFilledRow, 2]] = newFiles;
                         }
                     }
                 }

@@ -39,20 +39,20 @@ namespace Project_Indexer
                     return;
                 }
                 try { xlWorksheetCADD = MyGlobals.xlWorkBook.Sheets["CADD Sheets"]; } catch { System.Windows.MessageBox.Show("Project Index Excel file was closed! Can not place any data to excel file!"); return; }
-                int offset = 1;
-                // ListObjects is 1-based; offset ends past Count when no table is named "Sheets",
+                int tableIndex = 1;
+                // ListObjects is 1-based; tableIndex ends past Count when no table is named "Sheets",
                 // and then nothing is written.
-                while (offset <= xlWorksheetCADD.ListObjects.Count && xlWorksheetCADD.ListObjects[offset].Name != "Sheets") { offset++; }
-                if (offset <= xlWorksheetCADD.ListObjects.Count)
+                while (tableIndex <= xlWorksheetCADD.ListObjects.Count && xlWorksheetCADD.ListObjects[tableIndex].Name != "Sheets") { tableIndex++; }
+                if (tableIndex <= xlWorksheetCADD.ListObjects.Count)
                 {
                     if (optionSHPlace.IsChecked == true)
                     {
-                        bool a = GA.GAMethods.sendAnalyticsCheck();
-                        if (a)
+                        bool sendAnalytics = GA.GAMethods.sendAnalyticsCheck();
+                        if (sendAnalytics)
                         {
-                            HttpContent h = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "PlaceSH");
+                            HttpContent values = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "PlaceSH");
                             // Not awaited, so a failed post does not stop the Excel update.
-                            MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", h).ConfigureAwait(false);
+                            MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", values).ConfigureAwait(false);
                         }
 
                         string[,] appendSheetVal = new string[dgridSheets.SelectedItems.Count, 4];
@@ -65,38 +65,38 @@ namespace Project_Indexer
                         }
 
                         // Clears existing rows first so the new list replaces the old one.
-                        if (xlWorksheetCADD.ListObjects[offset].DataBodyRange != null) { xlWorksheetCADD.ListObjects[offset].DataBodyRange.Delete(); }
+                        if (xlWorksheetCADD.ListObjects[tableIndex].DataBodyRange != null) { xlWorksheetCADD.ListObjects[tableIndex].DataBodyRange.Delete(); }
 
                         if (appendSheetVal.GetLength(0) > 1)
                         {
                             // Table range is header plus one row per sheet, e.g. 5 sheets give a 6
                             // x 4 range starting at the header; a single sheet is the exception
                             // below.
-                            xlWorksheetCADD.ListObjects[offset].Resize(xlWorksheetCADD.ListObjects[offset].Range.Resize[appendSheetVal.GetLength(0) + 1, 4]);
+                            xlWorksheetCADD.ListObjects[tableIndex].Resize(xlWorksheetCADD.ListObjects[tableIndex].Range.Resize[appendSheetVal.GetLength(0) + 1, 4]);
                         }
                         else
                         {
                             // With exactly one sheet the table is resized to header plus two rows,
                             // not one.
-                            xlWorksheetCADD.ListObjects[offset].Resize(xlWorksheetCADD.ListObjects[offset].Range.Resize[appendSheetVal.GetLength(0) + 2, 4]);
+                            xlWorksheetCADD.ListObjects[tableIndex].Resize(xlWorksheetCADD.ListObjects[tableIndex].Range.Resize[appendSheetVal.GetLength(0) + 2, 4]);
                         }
 
                         // Writes the 2D array into the body starting at its first cell; array rows
                         // map to sheet rows and columns to A:D.
-                        xlWorksheetCADD.Range[xlWorksheetCADD.ListObjects[offset].DataBodyRange.Cells[1, 1], xlWorksheetCADD.ListObjects[offset].DataBodyRange.Cells[appendSheetVal.GetLength(0), 4]] = appendSheetVal;
+                        xlWorksheetCADD.Range[xlWorksheetCADD.ListObjects[tableIndex].DataBodyRange.Cells[1, 1], xlWorksheetCADD.ListObjects[tableIndex].DataBodyRange.Cells[appendSheetVal.GetLength(0), 4]] = appendSheetVal;
                         
                     }
 
                     else
                     {
-                        bool a = GA.GAMethods.sendAnalyticsCheck();
-                        if (a)
+                        bool sendAnalytics = GA.GAMethods.sendAnalyticsCheck();
+                        if (sendAnalytics)
                         {
-                            HttpContent h = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "AppendSH");
-                            MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", h).ConfigureAwait(false);
+                            HttpContent values = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT, MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "AppendSH");
+                            MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", values).ConfigureAwait(false);
                         }
 
-                        dynamic Rows = xlWorksheetCADD.ListObjects[offset].ListRows;
+                        dynamic Rows = xlWorksheetCADD.ListObjects[tableIndex].ListRows;
                         int foundRow = 0;
                         List<string> xlAdded = new List<string>();
                         // foundRow is the last row with a value in column 2; blank rows after it
@@ -119,7 +119,7 @@ namespace Project_Indexer
                         
                         // Stays -1 when every selected sheet is already listed, and then nothing
                         // is written.
-                        int XLoffset = -1;
+                        int lastNewIndex = -1;
                         
                         string[,] appendSheetVal = new string[dgridSheets.SelectedItems.Count, 4];
                         for (int i = 0; i <= dgridSheets.SelectedItems.Count - 1; i++)
@@ -130,32 +130,32 @@ namespace Project_Indexer
                             string Finding = xlAdded.FirstOrDefault(o => o == SelectedSH[i].SH_FileName + SelectedSH[i].SH_Name);
                             if (Finding == null)
                             {
-                                XLoffset++;
-                                appendSheetVal[XLoffset, 0] = SelectedSH[i].SH_Number;
-                                appendSheetVal[XLoffset, 1] = SelectedSH[i].SH_FileName;
-                                appendSheetVal[XLoffset, 2] = SelectedSH[i].SH_Name;
-                                appendSheetVal[XLoffset, 3] = SelectedSH[i].SH_Desc;
+                                lastNewIndex++;
+                                appendSheetVal[lastNewIndex, 0] = SelectedSH[i].SH_Number;
+                                appendSheetVal[lastNewIndex, 1] = SelectedSH[i].SH_FileName;
+                                appendSheetVal[lastNewIndex, 2] = SelectedSH[i].SH_Name;
+                                appendSheetVal[lastNewIndex, 3] = SelectedSH[i].SH_Desc;
                             }
                         }
-                        if (XLoffset != -1)
+                        if (lastNewIndex != -1)
                         {
-                            if (XLoffset + 1 > 1 || foundRow > 0)
+                            if (lastNewIndex + 1 > 1 || foundRow > 0)
                             {
                                 // New size is header + kept rows + new rows, e.g. foundRow 3 and
                                 // two new sheets give 1 + 3 + 2 = 6 rows.
-                                xlWorksheetCADD.ListObjects[offset].Resize(xlWorksheetCADD.ListObjects[offset].Range.Resize[XLoffset + 1 + foundRow + 1, 4]);
+                                xlWorksheetCADD.ListObjects[tableIndex].Resize(xlWorksheetCADD.ListObjects[tableIndex].Range.Resize[lastNewIndex + 1 + foundRow + 1, 4]);
                             }
                             else
                             {
                                 // No kept rows and one new sheet: sized one row larger, as in the
                                 // replace branch.
-                                xlWorksheetCADD.ListObjects[offset].Resize(xlWorksheetCADD.ListObjects[offset].Range.Resize[XLoffset + 1 + foundRow + 2, 4]);
+                                xlWorksheetCADD.ListObjects[tableIndex].Resize(xlWorksheetCADD.ListObjects[tableIndex].Range.Resize[lastNewIndex + 1 + foundRow + 2, 4]);
                             }
 
                             // Writes just below the last filled row; the array is sized to the
-                            // whole selection, so the target is limited to the XLoffset + 1 rows
+                            // whole selection, so the target is limited to the lastNewIndex + 1 rows
                             // actually filled.
-                            xlWorksheetCADD.Range[xlWorksheetCADD.ListObjects[offset].DataBodyRange.Cells[foundRow + 1, 1], xlWorksheetCADD.ListObjects[offset].DataBodyRange.Cells[XLoffset + 1 + foundRow, 4]] = appendSheetVal;
+                            xlWorksheetCADD.Range[xlWorksheetCADD.ListObjects[tableIndex].DataBodyRange.Cells[foundRow + 1, 1], xlWorksheetCADD.ListObjects[tableIndex].DataBodyRange.Cells[lastNewIndex + 1 + foundRow, 4]] = appendSheetVal;
                         }
                     }
                 }

@@ -95,18 +95,16 @@ namespace Project_Indexer
                             {
                                 var content = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT,
                                     MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "PlaceSurf");
-                                // ReSharper disable once UnusedVariable
-                                // ReSharper disable once InconsistentNaming
-                                var Task = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", content).ConfigureAwait(false);
+                                MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", content).ConfigureAwait(false);
                             }
                             // Rows follow the order of the selection, with columns file name, type
                             // and description.
                             string[,] surfaceArray = new string[dgridSurfaces.SelectedItems.Count, 3];
-                            for (int assb = 0; assb <= dgridSurfaces.SelectedItems.Count - 1; assb++)
+                            for (int i = 0; i <= dgridSurfaces.SelectedItems.Count - 1; i++)
                             {
-                                surfaceArray[assb, 0] = SelectedSurf[assb].Surf_FileName;
-                                surfaceArray[assb, 1] = SelectedSurf[assb].Surf_TypeValue;
-                                surfaceArray[assb, 2] = SelectedSurf[assb].Surf_Desc;
+                                surfaceArray[i, 0] = SelectedSurf[i].Surf_FileName;
+                                surfaceArray[i, 1] = SelectedSurf[i].Surf_TypeValue;
+                                surfaceArray[i, 2] = SelectedSurf[i].Surf_Desc;
                             }
 
 
@@ -139,77 +137,75 @@ namespace Project_Indexer
                         {
                             var content = GA.GAMethods.getHTTPvalue(MyGlobals.googleVersion, MyGlobals.googleTrackingID, MyGlobals.googleT,
                                 MyGlobals.googleAppStandard, MyGlobals.AppName, MyGlobals.AppVersion, "AppendSurf");
-                            // ReSharper disable once UnusedVariable
-                            // ReSharper disable once InconsistentNaming
-                            var Task = MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", content).ConfigureAwait(false);
+                            MyGlobals.client.PostAsync("https://www.google-analytics.com/collect", content).ConfigureAwait(false);
                         }
 
                         //Find if appending will duplicate rows
-                        dynamic lisTob = surfTable.ListRows;
-                        int c = 0;
-                        List<string> strArray = new List<string>();
-                        // Scan from the bottom for the last row whose first cell is filled. c is
-                        // that row's index, or 0 when every row is empty, and new rows go right
-                        // after it.
-                        for (int i = lisTob.Count; i >= 1; i--)
+                        dynamic listRows = surfTable.ListRows;
+                        int lastFilledRow = 0;
+                        List<string> existingNames = new List<string>();
+                        // Scan from the bottom for the last row whose first cell is filled.
+                        // lastFilledRow is that row's index, or 0 when every row is empty, and new
+                        // rows go right after it.
+                        for (int i = listRows.Count; i >= 1; i--)
                         {
-                            if (lisTob[i].Range.Cells[1, 1].Value != null)
+                            if (listRows[i].Range.Cells[1, 1].Value != null)
                             {
-                                c = i;
+                                lastFilledRow = i;
                                 break;
                             }
                         }
 
 
-                        for (int i = 1; i <= lisTob.Count; i++)
+                        for (int i = 1; i <= listRows.Count; i++)
                         {
-                            if (lisTob[i].Range.Cells[1, 1].Value != null)
+                            if (listRows[i].Range.Cells[1, 1].Value != null)
                             {
                                 // Existing file names are collected so the append skips any
                                 // selected entry whose name is already listed.
-                                strArray.Add(lisTob[i].Range.Cells[1, 1].Value);
+                                existingNames.Add(listRows[i].Range.Cells[1, 1].Value);
                             }
                         }
 
-                        // foundDupl is the index of the last new entry written to surArray, so
-                        // foundDupl + 1 is the number of new rows. Unused trailing rows of
+                        // lastNewIndex is the index of the last new entry written to surArray, so
+                        // lastNewIndex + 1 is the number of new rows. Unused trailing rows of
                         // surArray stay null.
-                        int foundDupl = -1;
+                        int lastNewIndex = -1;
                         string[,] surArray = new string[dgridSurfaces.SelectedItems.Count, 3];
                         for (int a = 0; a <= dgridSurfaces.SelectedItems.Count - 1; a++)
                         {
-                            string dupl = strArray.FirstOrDefault(o => o == SelectedSurf[a].Surf_FileName);
+                            string dupl = existingNames.FirstOrDefault(o => o == SelectedSurf[a].Surf_FileName);
                             if (dupl == null)
                             {
-                                foundDupl++;
-                                surArray[foundDupl, 0] = SelectedSurf[a].Surf_FileName;
-                                surArray[foundDupl, 1] = SelectedSurf[a].Surf_TypeValue;
-                                surArray[foundDupl, 2] = SelectedSurf[a].Surf_Desc;
+                                lastNewIndex++;
+                                surArray[lastNewIndex, 0] = SelectedSurf[a].Surf_FileName;
+                                surArray[lastNewIndex, 1] = SelectedSurf[a].Surf_TypeValue;
+                                surArray[lastNewIndex, 2] = SelectedSurf[a].Surf_Desc;
                             }
                         }
 
                         // Every selected entry is already listed, so the table is left as it is.
-                        if (foundDupl == -1)
+                        if (lastNewIndex == -1)
                         {
                             break;
                         }
 
-                        // The size is header + c existing rows + new rows. For example, with c = 4
-                        // and 2 new entries the table becomes 7 rows. The single-row case with an
-                        // empty table gets one extra row, as in replace mode.
-                        if (foundDupl + 1 > 1 || c > 0)
+                        // The size is header + lastFilledRow existing rows + new rows. For example,
+                        // with lastFilledRow = 4 and 2 new entries the table becomes 7 rows. The
+                        // single-row case with an empty table gets one extra row, as in replace mode.
+                        if (lastNewIndex + 1 > 1 || lastFilledRow > 0)
                         {
                             //Append to last used
-                            surfTable.Resize(surfTable.Range.Resize[foundDupl + 1 + c + 1, 3]);
+                            surfTable.Resize(surfTable.Range.Resize[lastNewIndex + 1 + lastFilledRow + 1, 3]);
                         }
                         else
                         {
-                            surfTable.Resize(surfTable.Range.Resize[foundDupl + 1 + c + 2, 3]);
+                            surfTable.Resize(surfTable.Range.Resize[lastNewIndex + 1 + lastFilledRow + 2, 3]);
 
                         }
-                        // Only the first foundDupl + 1 rows of surArray fall inside the target
+                        // Only the first lastNewIndex + 1 rows of surArray fall inside the target
                         // range, so its null tail is not written.
-                        excelSheet.Range[surfTable.DataBodyRange.Cells[c + 1, 1], surfTable.DataBodyRange.Cells[foundDupl + 1 + c, 3]] = surArray;
+                        excelSheet.Range[surfTable.DataBodyRange.Cells[lastFilledRow + 1, 1], surfTable.DataBodyRange.Cells[lastNewIndex + 1 + lastFilledRow, 3]] = surArray;
                         break;
                     }
                 }

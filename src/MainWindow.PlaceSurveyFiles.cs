@@ -12,7 +12,7 @@ namespace Project_Indexer
             if (dgridSurvey.SelectedItems.Count > 0)
             {
                 // check if project index Excel is thelre - when placing back values to Excel
-                dynamic xlWorkSheet2, oInsertRange;
+                dynamic worksheet, table;
                 // Clean Invalid items from Selected Items
                 List<Project_Indexer.Classes.Survey> scanSurvey;
                 try
@@ -56,7 +56,7 @@ namespace Project_Indexer
                 {
                     // Accessing the sheet throws once the workbook is closed, which is what this
                     // check relies on.
-                    xlWorkSheet2 = MyGlobals.xlWorkBook.Sheets["Survey Files"];
+                    worksheet = MyGlobals.xlWorkBook.Sheets["Survey Files"];
                 }
                 catch
                 {
@@ -66,25 +66,25 @@ namespace Project_Indexer
 
 
                 // Check Table
-                oInsertRange = null;
-                int SlistObjectCount = 1;
+                table = null;
+                int tableIndex = 1;
                 // Excel ListObjects are indexed from 1.
-                while (SlistObjectCount <= xlWorkSheet2.ListObjects.Count)
+                while (tableIndex <= worksheet.ListObjects.Count)
                 {
-                    if (xlWorkSheet2.ListObjects[SlistObjectCount].Name == "SurveyReports")
+                    if (worksheet.ListObjects[tableIndex].Name == "SurveyReports")
                     {
-                        oInsertRange = xlWorkSheet2.ListObjects[SlistObjectCount];
+                        table = worksheet.ListObjects[tableIndex];
                         break;
                     }
 
-                    SlistObjectCount++;
+                    tableIndex++;
                 }
 
 
 
 
                 // Insert Value(s)
-                if (oInsertRange != null)
+                if (table != null)
                 {
                     if (optionSurveyPlace.IsChecked == true)
                     {
@@ -100,43 +100,43 @@ namespace Project_Indexer
 
 
                         // Place Selected records
-                        string[,] arrOInsertRange;
+                        string[,] surveyArray;
                         // After the cleanup above, SelectedItems.Count equals the size of
                         // SelectedSurvey.
-                        arrOInsertRange = new string[dgridSurvey.SelectedItems.Count, 3];
+                        surveyArray = new string[dgridSurvey.SelectedItems.Count, 3];
 
                         for (int s = 0; s <= (dgridSurvey.SelectedItems.Count - 1); s++)
                         {
-                            arrOInsertRange[s, 0] = SelectedSurvey[s].Survey_FileName;
-                            arrOInsertRange[s, 1] = SelectedSurvey[s].Survey_FileTypeValue;
-                            arrOInsertRange[s, 2] = SelectedSurvey[s].Survey_Desc;
+                            surveyArray[s, 0] = SelectedSurvey[s].Survey_FileName;
+                            surveyArray[s, 1] = SelectedSurvey[s].Survey_FileTypeValue;
+                            surveyArray[s, 2] = SelectedSurvey[s].Survey_Desc;
                         }
 
                         // Place values Start
 
                         // Clear existing table rows
-                        if (oInsertRange.DataBodyRange != null)
+                        if (table.DataBodyRange != null)
                         {
                             // Deleting the body rows leaves only the header, so the resize below
                             // starts from an empty table.
-                            oInsertRange.DataBodyRange.Delete();
+                            table.DataBodyRange.Delete();
                         }
 
-                        if (arrOInsertRange.GetLength(0) > 1)
+                        if (surveyArray.GetLength(0) > 1)
                         {
                             // The resize counts the header row, so 3 records give a 4-row table
                             // range: 1 header row and 3 body rows.
-                            oInsertRange.Resize(oInsertRange.Range.Resize[arrOInsertRange.GetLength(0) + 1, 3]);
+                            table.Resize(table.Range.Resize[surveyArray.GetLength(0) + 1, 3]);
                         }
                         else
                         {
                             // A single record makes a 3-row range: 1 header row and 2 body rows.
                             // The value is written only into the first body row.
-                            oInsertRange.Resize(oInsertRange.Range.Resize[arrOInsertRange.GetLength(0) + 2, 3]);
+                            table.Resize(table.Range.Resize[surveyArray.GetLength(0) + 2, 3]);
                         }
                         // The whole array is written in one assignment. The target range is
                         // exactly the array's size, so records times 3 columns.
-                        xlWorkSheet2.Range[oInsertRange.DataBodyRange.Cells[1, 1], oInsertRange.DataBodyRange.Cells[arrOInsertRange.GetLength(0), 3]] = arrOInsertRange;
+                        worksheet.Range[table.DataBodyRange.Cells[1, 1], table.DataBodyRange.Cells[surveyArray.GetLength(0), 3]] = surveyArray;
                         // Place values End
                     }
 
@@ -153,23 +153,23 @@ namespace Project_Indexer
 
 
 
-                        int tempColumnCount;
+                        int lastFilledRow;
 
-                        // Check if Table is empty or not - if empty than set the value for maxColumn to 0
-                        dynamic valueTypeXL;
-                        valueTypeXL = oInsertRange.ListRows;
-                        tempColumnCount = 0;
+                        // lastFilledRow stays 0 when the table holds no filled row
+                        dynamic listRows;
+                        listRows = table.ListRows;
+                        lastFilledRow = 0;
 
                         List<string> valueColumn;
                         valueColumn = new List<string>();
 
                         // Scans upward for the last row whose first cell holds a value. The result
                         // is the count of rows to keep, or 0 when the table has no filled row.
-                        for (int s = valueTypeXL.Count; s >= 1; s--)
+                        for (int s = listRows.Count; s >= 1; s--)
                         {
-                            if (valueTypeXL[s].Range.Cells[1, 1].Value != null)
+                            if (listRows[s].Range.Cells[1, 1].Value != null)
                             {
-                                tempColumnCount = s;
+                                lastFilledRow = s;
                                 break;
                             }
                         }
@@ -178,13 +178,13 @@ namespace Project_Indexer
 
                         // Find out which items on the list are going to be placed
                         // At the same time - create a list of columns
-                        for (int s = 1; s <= valueTypeXL.Count; s++)
+                        for (int s = 1; s <= listRows.Count; s++)
                         {
                             // Only the first column is collected, and file names are the key that
                             // duplicates are matched on.
-                            if (valueTypeXL[s].Range.Cells[1, 1].Value != null)
+                            if (listRows[s].Range.Cells[1, 1].Value != null)
                             {
-                                valueColumn.Add(valueTypeXL[s].Range.Cells[1, 1].Value);
+                                valueColumn.Add(listRows[s].Range.Cells[1, 1].Value);
                             }
                         }
 
@@ -192,14 +192,14 @@ namespace Project_Indexer
                         // If it exits - value is placed to to string array, if it doesnt exists - string array is clear
                         // After the check - string array is check if (X nuber of survey) hold some value, if has value (string), than this part will be finished. Otherwise it will place the item to excel
 
-                        int tempArraySurveyColumnCount;
-                        string[,] arrOInsertRangeTempSurvey;
+                        int lastNewIndex;
+                        string[,] newSurveys;
                         string tempFindSurvey;
 
-                        tempArraySurveyColumnCount = -1;
+                        lastNewIndex = -1;
                         // The array is sized for the whole selection, but only rows 0 to
-                        // tempArraySurveyColumnCount get filled.
-                        arrOInsertRangeTempSurvey = new string[dgridSurvey.SelectedItems.Count, 3];
+                        // lastNewIndex get filled.
+                        newSurveys = new string[dgridSurvey.SelectedItems.Count, 3];
 
                         for (int s = 0; s <= dgridSurvey.SelectedItems.Count - 1; s++)
                         {
@@ -209,43 +209,43 @@ namespace Project_Indexer
 
                             if (tempFindSurvey == null)
                             {
-                                tempArraySurveyColumnCount = tempArraySurveyColumnCount + 1;
-                                arrOInsertRangeTempSurvey[tempArraySurveyColumnCount, 0] = SelectedSurvey[s].Survey_FileName;
-                                arrOInsertRangeTempSurvey[tempArraySurveyColumnCount, 1] = SelectedSurvey[s].Survey_FileTypeValue;
-                                arrOInsertRangeTempSurvey[tempArraySurveyColumnCount, 2] = SelectedSurvey[s].Survey_Desc;
+                                lastNewIndex = lastNewIndex + 1;
+                                newSurveys[lastNewIndex, 0] = SelectedSurvey[s].Survey_FileName;
+                                newSurveys[lastNewIndex, 1] = SelectedSurvey[s].Survey_FileTypeValue;
+                                newSurveys[lastNewIndex, 2] = SelectedSurvey[s].Survey_Desc;
                             }
                         }
 
                         // Place only if there are new items
-                        if (tempArraySurveyColumnCount != -1)
+                        if (lastNewIndex != -1)
                         {
-                            if (tempArraySurveyColumnCount + 1 > 1 || tempColumnCount > 0)
+                            if (lastNewIndex + 1 > 1 || lastFilledRow > 0)
                             {
                                 // Example: 2 filled rows and 3 new records give 3 + 2 + 1 = 6
                                 // rows, which is 1 header row and 5 body rows.
-                                oInsertRange.Resize(oInsertRange.Range.Resize[tempArraySurveyColumnCount + 1 + tempColumnCount + 1, 3]);
+                                table.Resize(table.Range.Resize[lastNewIndex + 1 + lastFilledRow + 1, 3]);
                             }
                             else
                             {
                                 // Runs only when the table has no filled row and there is one new
                                 // record. That gives 3 rows, the same as the single-record case in
                                 // replace mode.
-                                oInsertRange.Resize(oInsertRange.Range.Resize[tempArraySurveyColumnCount + 1 + tempColumnCount + 2, 3]);
+                                table.Resize(table.Range.Resize[lastNewIndex + 1 + lastFilledRow + 2, 3]);
                             }
                             // New records start on the row after the last filled one. The target
                             // covers only the new rows, so Excel takes just the top-left part of
                             // the larger array.
-                            xlWorkSheet2.Range[oInsertRange.DataBodyRange.Cells[tempColumnCount + 1, 1], oInsertRange.DataBodyRange.Cells[tempArraySurveyColumnCount + 1 + tempColumnCount, 3]] = arrOInsertRangeTempSurvey;
+                            worksheet.Range[table.DataBodyRange.Cells[lastFilledRow + 1, 1], table.DataBodyRange.Cells[lastNewIndex + 1 + lastFilledRow, 3]] = newSurveys;
                         }
                     }
                     // END OF DUBLICATES CHECK
                 }
 
-                xlWorkSheet2.Columns["A:C"].AutoFit();
-                xlWorkSheet2.Activate();
+                worksheet.Columns["A:C"].AutoFit();
+                worksheet.Activate();
                 // Releases the worksheet reference taken above so that Excel is not kept holding
                 // it.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(xlWorkSheet2);
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(worksheet);
             }
         }
     }
