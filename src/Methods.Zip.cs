@@ -108,10 +108,10 @@ namespace Project_Indexer
             //grab index file
             if (IndexDir.Contains("pw:"))
             {
-                int eventSource = 100;
-                int getPROJECT_NAME = eventSource + 71;
+                int APP_CATEGORY_USER_STRING = 100;
+                int PWUSERCONFIG_LOCALWORKINGDIRECTORY = APP_CATEGORY_USER_STRING + 71;
                 StringBuilder oPathCopy = new StringBuilder(1024);
-                bool bIsProjectPath = PWWrappers.aaApi_GetUserStringSetting(getPROJECT_NAME, oPathCopy, 1024);
+                PWWrappers.aaApi_GetUserStringSetting(PWUSERCONFIG_LOCALWORKINGDIRECTORY, oPathCopy, 1024);
                 string csPathCopy = oPathCopy.ToString();
 
                 //Get Source path from Selected Document
@@ -123,7 +123,7 @@ namespace Project_Indexer
                 IntPtr oBuff1 = Marshal.AllocHGlobal(iMarshalSize1);
                 Marshal.StructureToPtr(oDocSelect1, oBuff1, false);
 
-                StringBuilder sGUID = new StringBuilder(1024);
+                StringBuilder sOutErrorMsg = new StringBuilder(1024);
                 StringBuilder sPath = new StringBuilder(1024);
 
                 sPath.Append(csPathCopy);
@@ -131,7 +131,7 @@ namespace Project_Indexer
                 // Copies the selected index document out of the repository into the working
                 // folder; sPath starts as the working folder and ends as the file's local path.
                 // The status is not checked here.
-                int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff1, sGUID, sPath, 1024);
+                int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff1, sOutErrorMsg, sPath, 1024);
 
                 Marshal.FreeHGlobal(oBuff1);
                 oBuff1 = IntPtr.Zero;
@@ -235,15 +235,15 @@ namespace Project_Indexer
             List<string> pwFiles = new List<string>();
             List<string> lstIdType = new List<string>();
 
-            int idxType = 1;
-            int idxFileName = 12; //WAAPICONST_DOCFILENAME
-            int idxCurrentRevision = 1;
+            int PROJECT_PROPERTY_ID = 1;
+            int PROJECT_PROPERTY_NAME = 12;
+            int DOCUMENT_PROPERTY_ID = 1;
             List<int> childList = new List<int>();
 
-            int eventSource = 100;
-            int getProjectPATH = eventSource + 71;
+            int APP_CATEGORY_USER_STRING = 100;
+            int PWUSERCONFIG_LOCALWORKINGDIRECTORY = APP_CATEGORY_USER_STRING + 71;
             StringBuilder oPath = new StringBuilder(1024);
-            bool bIsProjectPath = PWWrappers.aaApi_GetUserStringSetting(getProjectPATH, oPath, 1024);
+            PWWrappers.aaApi_GetUserStringSetting(PWUSERCONFIG_LOCALWORKINGDIRECTORY, oPath, 1024);
             string csPath = oPath.ToString();
 
             int projCNT = PWWrappers.aaApi_SelectChildProjects(MyGlobals.selectedProjID);
@@ -251,8 +251,8 @@ namespace Project_Indexer
             {
                 for (int i = 0; i <= projCNT - 1; i++)
                 {
-                    int id = PWWrappers.aaApi_GetProjectNumericProperty(idxType, i);
-                    string name = PWWrappers.aaApi_GetProjectStringProperty(idxFileName, i);
+                    int id = PWWrappers.aaApi_GetProjectNumericProperty(PROJECT_PROPERTY_ID, i);
+                    string name = PWWrappers.aaApi_GetProjectStringProperty(PROJECT_PROPERTY_NAME, i);
 
                     // Contains is case-sensitive here, unlike the ROADWAY test below.
                     if (name.Contains("-Survey") || name.Contains("-Engineering") || name.Contains("Design") || name.Contains("600-Contracts") || name.Contains("ProjAdmin"))
@@ -266,7 +266,7 @@ namespace Project_Indexer
                         childList.Clear();
                         for (int j = 0; j <= projCNT - 1; j++)
                         {
-                            int id2 = PWWrappers.aaApi_GetProjectNumericProperty(idxType, j);
+                            int id2 = PWWrappers.aaApi_GetProjectNumericProperty(PROJECT_PROPERTY_ID, j);
                             childList.Add(id2);
                         }
 
@@ -281,17 +281,17 @@ namespace Project_Indexer
             while (childList.Count > 0)
             {
                 //get all the documents this project
-                int codeQty = PWWrappers.aaApi_SelectDocumentsByProjectId(childList[0]);
-                if (codeQty > 0)
+                int documentCount = PWWrappers.aaApi_SelectDocumentsByProjectId(childList[0]);
+                if (documentCount > 0)
                 {
-                    for (int i = 0; i <= codeQty - 1; i++)
+                    for (int i = 0; i <= documentCount - 1; i++)
                     {
-                        int DocID = PWWrappers.aaApi_GetDocumentNumericProperty(idxCurrentRevision, i);
+                        int DocID = PWWrappers.aaApi_GetDocumentNumericProperty(DOCUMENT_PROPERTY_ID, i);
 
                         char seperator = '\\';
                         StringBuilder file_path = new StringBuilder(1024);
 
-                        bool result = PWWrappers.aaApi_GetDocumentNamePath2(childList[0], DocID, false, seperator, file_path, 1024);
+                        PWWrappers.aaApi_GetDocumentNamePath2(childList[0], DocID, false, seperator, file_path, 1024);
                         string filePath = file_path.ToString();
 
                         //keep only the part after PIDFolder
@@ -301,10 +301,9 @@ namespace Project_Indexer
                         // used in files. Example: "\Proj\P123\Design\a.dgn" with PidFolder "P123"
                         // gives "\Design\a.dgn". If PidFolder is absent, IndexOf returns -1 and
                         // the start becomes PidFolder.Length - 1.
-                        string replacedString = filePath.Substring(pidIndex + PidFolder.Length, filePath.Length - pidIndex - (PidFolder.Length));
+                        string relativePath = filePath.Substring(pidIndex + PidFolder.Length, filePath.Length - pidIndex - (PidFolder.Length));
 
-                        string filename = Path.GetFileName(filePath);
-                        pwFiles.Add(replacedString);
+                        pwFiles.Add(relativePath);
 
 
                         // Stored in step with pwFiles: index i in lstIdType is the
@@ -321,7 +320,7 @@ namespace Project_Indexer
                 {
                     for (int i = 0; i <= childCnt - 1; i++)
                     {
-                        int id = PWWrappers.aaApi_GetProjectNumericProperty(idxType, i);
+                        int id = PWWrappers.aaApi_GetProjectNumericProperty(PROJECT_PROPERTY_ID, i);
                         childList.Add(id);
                     }
                 }
@@ -337,8 +336,8 @@ namespace Project_Indexer
             ZipFile z = ZipFile.Create(csPath + @"\" + zipFolder + "-CADDFiles.zip");
 
             // allow update to be written in bulk - much faster
-            string tempGPKfile = @"C:\TEMP\TempProjectIndexDelete\";
-            Directory.CreateDirectory(tempGPKfile);
+            string tempGPKdir = @"C:\TEMP\TempProjectIndexDelete\";
+            Directory.CreateDirectory(tempGPKdir);
 
             z.BeginUpdate();
             foreach (string file in files)
@@ -361,14 +360,14 @@ namespace Project_Indexer
                         IntPtr oBuff = Marshal.AllocHGlobal(iMarshalSize);
                         Marshal.StructureToPtr(oDocSelect, oBuff, false);
 
-                        StringBuilder sGUID = new StringBuilder(1024);
+                        StringBuilder sOutErrorMsg = new StringBuilder(1024);
                         StringBuilder sPath = new StringBuilder(1024);
 
                         sPath.Append(csPath);
 
                         // On return sPath holds the local path of the copied-out file; only status
                         // 1 is treated as success, anything else reports the file as missing.
-                        int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff, sGUID, sPath, 1024);
+                        int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff, sOutErrorMsg, sPath, 1024);
 
                         // The unmanaged buffer is freed right after the call; StructureToPtr was
                         // called with fDeleteOld false, so nothing else owns it.
@@ -382,9 +381,9 @@ namespace Project_Indexer
                             if (sPath.ToString().ToUpper().Contains(".GPK"))
                             {
                                 string tempFilename = Path.GetFileName(sPath.ToString());
-                                File.Delete(tempGPKfile + tempFilename);
-                                File.Copy(sPath.ToString(), tempGPKfile + tempFilename, true);
-                                z.Add(tempGPKfile + tempFilename, file);
+                                File.Delete(tempGPKdir + tempFilename);
+                                File.Copy(sPath.ToString(), tempGPKdir + tempFilename, true);
+                                z.Add(tempGPKdir + tempFilename, file);
                             }
                             else
                             {
@@ -405,12 +404,12 @@ namespace Project_Indexer
 
             //write temp disclaimer.txt file to temp dir then add to zip.
             //replecated from new index creation to verify file is same when pulled into pw archive.
-            File.Delete(tempGPKfile + "disclaimer.txt");
-            using (StreamWriter outputFile = File.CreateText(tempGPKfile + "disclaimer.txt"))
+            File.Delete(tempGPKdir + "disclaimer.txt");
+            using (StreamWriter outputFile = File.CreateText(tempGPKdir + "disclaimer.txt"))
             {
                 outputFile.WriteLine("Note:  The information provided is for general information purposes only. Unless otherwise specifically designated as a Bid Document through an Addenda, Proposal, Special Provision, Plans, or Supplemental Specification, this information shall NOT be considered a Bid Document (as defined by the C&MS) nor Contract Document (as defined by the C&MS) upon Contract execution.  It is being provided in good faith, however the Department makes no representation or warranty of any kind, express or implied, regarding the accuracy, adequacy, validity, reliability or completeness of any information.  Northwind Roads Authority assumes no responsibility for errors or omissions in the contents and any action taken upon the information provided is strictly at the users risk.  Computer viruses may be transmitted through electronic media.  The Department makes every attempt to reduce potential computer viruses within its computer systems, but the Department accepts no liability for damage caused by any virus transmitted through the sharing of this information.");
             }
-            z.Add(tempGPKfile + "disclaimer.txt", "disclaimer.txt");
+            z.Add(tempGPKdir + "disclaimer.txt", "disclaimer.txt");
 
 
             //grab index      
@@ -425,12 +424,12 @@ namespace Project_Indexer
                 IntPtr oBuff1 = Marshal.AllocHGlobal(iMarshalSize1);
                 Marshal.StructureToPtr(oDocSelect1, oBuff1, false);
 
-                StringBuilder sGUID = new StringBuilder(1024);
+                StringBuilder sOutErrorMsg = new StringBuilder(1024);
                 StringBuilder sPath = new StringBuilder(1024);
 
                 sPath.Append(csPath);
 
-                int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff1, sGUID, sPath, 1024);
+                int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff1, sOutErrorMsg, sPath, 1024);
 
                 Marshal.FreeHGlobal(oBuff1);
                 oBuff1 = IntPtr.Zero;
@@ -474,12 +473,12 @@ namespace Project_Indexer
                     IntPtr oBuff = Marshal.AllocHGlobal(iMarshalSize);
                     Marshal.StructureToPtr(oDocSelect, oBuff, false);
 
-                    StringBuilder sGUID = new StringBuilder(1024);
+                    StringBuilder sOutErrorMsg = new StringBuilder(1024);
                     StringBuilder sPath = new StringBuilder(1024);
 
                     sPath.Append(csPath);
 
-                    int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff, sGUID, sPath, 1024);
+                    int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff, sOutErrorMsg, sPath, 1024);
 
                     Marshal.FreeHGlobal(oBuff);
                     oBuff = IntPtr.Zero;
@@ -502,12 +501,12 @@ namespace Project_Indexer
                     IntPtr oBuff = Marshal.AllocHGlobal(iMarshalSize);
                     Marshal.StructureToPtr(oDocSelect, oBuff, false);
 
-                    StringBuilder sGUID = new StringBuilder(1024);
+                    StringBuilder sOutErrorMsg = new StringBuilder(1024);
                     StringBuilder sPath = new StringBuilder(1024);
 
                     sPath.Append(csPath);
 
-                    int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff, sGUID, sPath, 1024);
+                    int status = PWWrappers.aaApi_CopyOutDocuments(0, 1, oBuff, sOutErrorMsg, sPath, 1024);
 
                     Marshal.FreeHGlobal(oBuff);
                     oBuff = IntPtr.Zero;
@@ -537,34 +536,33 @@ namespace Project_Indexer
             // Temp files are removed only after the commit, because the zip reads the added files
             // during CommitUpdate.
             File.Delete(fileNameTemp);
-            Directory.Delete(tempGPKfile, true);
+            Directory.Delete(tempGPKdir, true);
 
-            int idx = ProjPath.IndexOf(PidFolder);
 
             string leftOverPath = null;
 
-            int readSingleProject = ProjPath.IndexOf(@"\Documents\");
+            int documentsIndex = ProjPath.IndexOf(@"\Documents\");
 
             // Takes the part after "\Documents\" (11 characters) as the repository name path. If
             // that marker is missing IndexOf gives -1 and the substring starts at index 10.
-            leftOverPath = ProjPath.Substring(readSingleProject + 11, (ProjPath.Length - readSingleProject - 11));
+            leftOverPath = ProjPath.Substring(documentsIndex + 11, (ProjPath.Length - documentsIndex - 11));
 
             // Upload target is tried in order: Reference Files, then ProjAdmin\PlanPackage, then
             // the project root; -1 means the folder was not found.
-            int distnProjID = PWWrappers.aaApi_GetProjectIdByNamePath(leftOverPath + @"\600-Contracts\04-Reference Files\");
+            int zipProjectID = PWWrappers.aaApi_GetProjectIdByNamePath(leftOverPath + @"\600-Contracts\04-Reference Files\");
             MyGlobals.finalzipPath = "";
-            if (distnProjID == -1)
+            if (zipProjectID == -1)
             {
-                distnProjID = PWWrappers.aaApi_GetProjectIdByNamePath(leftOverPath + @"\ProjAdmin\PlanPackage\");
+                zipProjectID = PWWrappers.aaApi_GetProjectIdByNamePath(leftOverPath + @"\ProjAdmin\PlanPackage\");
             }
             else
             {
                 MyGlobals.finalzipPath = leftOverPath + @"\600-Contracts\04-Reference Files\";
             }
 
-            if (distnProjID == -1)
+            if (zipProjectID == -1)
             {
-                distnProjID = PWWrappers.aaApi_GetProjectIdByNamePath(leftOverPath);
+                zipProjectID = PWWrappers.aaApi_GetProjectIdByNamePath(leftOverPath);
             }
             else if (MyGlobals.finalzipPath == "")
             {
@@ -572,7 +570,7 @@ namespace Project_Indexer
             }
             // With no target folder the zip stays on local disk and its path is kept in zipPath
             // for the caller.
-            if (distnProjID == -1)
+            if (zipProjectID == -1)
             {
                 MyGlobals.zipPath = csPath + @"\" + zipFolder + "-CADDFiles.zip";
             }
@@ -582,12 +580,12 @@ namespace Project_Indexer
                 {
                     MyGlobals.finalzipPath = leftOverPath + @"\";
                 }
-                int activation_bits = 0;
+                int documentID = 0;
                 int iStatus = 0;
                 StringBuilder extension = new StringBuilder();
                 extension.Append("zip");
 
-                int file_extension = PWWrappers.aaApi_GetFExtensionApplication(extension);
+                int applicationID = PWWrappers.aaApi_GetFExtensionApplication(extension);
                 int file_purpose = 0;
                 int action_after = 0;
                 string file_path = csPath + @"\" + zipFolder + "-CADDFiles.zip";
@@ -598,7 +596,7 @@ namespace Project_Indexer
                 int error_message_length = 0;
                 // If the document is created the local zip is deleted; on failure it is left in
                 // place and zipPath points to it.
-                MyGlobals.zipADDED = PWWrappers.aaApi_CreateDocument(ref activation_bits, distnProjID, iStatus, 0, 0, file_extension, file_purpose, action_after, file_path, file_name, file_name, pw_locked_by, pw_file_name, false, 2, error_message, error_message.MaxCapacity, ref error_message_length);
+                MyGlobals.zipADDED = PWWrappers.aaApi_CreateDocument(ref documentID, zipProjectID, iStatus, 0, 0, applicationID, file_purpose, action_after, file_path, file_name, file_name, pw_locked_by, pw_file_name, false, 2, error_message, error_message.MaxCapacity, ref error_message_length);
                 if (MyGlobals.zipADDED)
                 {
                     File.Delete(file_path);

@@ -76,9 +76,9 @@ namespace Project_Indexer
         public static void getPWdocs()
         {
             // load all of the documents
-            int PW_DOCUMENT_CLASS = 1;
-            int PW_DOCUMENT_CLASSNAME = 12;
-            int PWPROJECT_NUMERIC_PROPERTY_levelID = 1;
+            int PROJECT_PROPERTY_ID = 1;
+            int PROJECT_PROPERTY_NAME = 12;
+            int DOCUMENT_PROPERTY_ID = 1;
 
             // What are we looking for?
             // 1. .dgn
@@ -130,11 +130,11 @@ namespace Project_Indexer
 
 
                 // Read the datasource name from the current data buffer.
-                int PWFILE_PROPERTY_FILENAME = 7;
+                int DATASOURCE_PROPERTY_NAME = 7;
 
                 // Read before the buffer is freed on the next line, since the buffer is not used
                 // after that.
-                string cServerName = aaApi_DmsDataBufferGetStringProperty(DB, PWFILE_PROPERTY_FILENAME, 0);
+                string cServerName = aaApi_DmsDataBufferGetStringProperty(DB, DATASOURCE_PROPERTY_NAME, 0);
 
                 aaApi_DmsDataBufferFree(DB);
 
@@ -145,8 +145,8 @@ namespace Project_Indexer
                 {
                     for (int i = 0, loopTo = nProjectCount - 1; i <= loopTo; i++)
                     {
-                        int nLevelID = aaApi_GetProjectNumericProperty(PW_DOCUMENT_CLASS, i);
-                        string cProjectName = aaApi_GetProjectStringProperty(PW_DOCUMENT_CLASSNAME, i);
+                        int nLevelID = aaApi_GetProjectNumericProperty(PROJECT_PROPERTY_ID, i);
+                        string cProjectName = aaApi_GetProjectStringProperty(PROJECT_PROPERTY_NAME, i);
                         // "Design" has no leading hyphen, unlike the other two, so any name
                         // containing it matches.
                         if (cProjectName.ToUpper().Contains("-Survey".ToUpper()) || cProjectName.ToUpper().Contains("-Engineering".ToUpper()) || cProjectName.ToUpper().Contains("Design".ToUpper()))
@@ -164,7 +164,7 @@ namespace Project_Indexer
                             plevels.Clear();
                             for (int i2 = 0, loopTo1 = nProjectCount - 1; i2 <= loopTo1; i2++)
                             {
-                                int nLevelID2 = aaApi_GetProjectNumericProperty(PW_DOCUMENT_CLASS, i2);
+                                int nLevelID2 = aaApi_GetProjectNumericProperty(PROJECT_PROPERTY_ID, i2);
 
                                 plevels.Add(nLevelID2);
 
@@ -201,7 +201,7 @@ namespace Project_Indexer
                             {
                                 // Read from the document selection made just above, by row index
                                 // k.
-                                int lDocumentId = aaApi_GetDocumentNumericProperty(PWPROJECT_NUMERIC_PROPERTY_levelID, k);
+                                int lDocumentId = aaApi_GetDocumentNumericProperty(DOCUMENT_PROPERTY_ID, k);
                                 // make sure the path is the full name
                                 char cPathDelimiter = '\\';
 
@@ -317,7 +317,7 @@ namespace Project_Indexer
                         if (nChildProjCount > 0)
                         {
                             for (int i = 0, loopTo3 = nChildProjCount - 1; i <= loopTo3; i++)
-                                plevels.Add(aaApi_GetProjectNumericProperty(PW_DOCUMENT_CLASS, i));
+                                plevels.Add(aaApi_GetProjectNumericProperty(PROJECT_PROPERTY_ID, i));
                         }
 
                         // Removed only after its children are queued, so plevels[0] stays valid
