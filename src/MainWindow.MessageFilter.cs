@@ -16,9 +16,6 @@ using Project_Indexer.Properties;
 using ODOTPWWrappers;
 using Microsoft.CSharp.RuntimeBinder;
 
-/// <summary>
-/// Project_Indexer
-/// </summary>
 namespace Project_Indexer {
     /// <summary>
     /// COM message filter used to retry calls rejected by a busy COM server
@@ -64,8 +61,8 @@ namespace Project_Indexer {
         }
 
         /// <summary>
-        /// A call the busy server rejected as "retry later" (SERVERCALL_RETRYLATER) is retried at
-        /// once; any other rejection is cancelled.
+        /// A call the busy server rejected as "retry later" (SERVERCALL_RETRYLATER) is retried
+        /// after 99 ms; any other rejection is cancelled.
         /// </summary>
         public int RetryRejectedCall(IntPtr hTaskCallee, int dwTickCount, int dwRejectType) {
             if (dwRejectType == 2) {

@@ -171,8 +171,8 @@ namespace Project_Indexer
                 }
                 else if (nodesC.Count > 0)
                 {
-                    XmlNode Surface = nodesC.Item(0);
-                    string strName = Surface.Attributes.Item(0).Value;   // e.g. In Surface node item - Name="L-CH-403"//
+                    XmlNode surfaceNode = nodesC.Item(0);
+                    string strName = surfaceNode.Attributes.Item(0).Value;   // e.g. In Surface node item - Name="L-CH-403"//
                     xdoc = null;
                     return (strProjectName + "|" + strDrawingCat + "|" + strName);
 
@@ -183,7 +183,7 @@ namespace Project_Indexer
                 return "";
 
             }
-            catch (Exception ex)
+            catch
             {
                 return "";
             }
@@ -194,12 +194,12 @@ namespace Project_Indexer
         public static void minMS()
         {
             try {
-                var p = MyGlobals.objMS2.ProcessID;
+                var processID = MyGlobals.objMS2.ProcessID;
 
-                Process p2 = Process.GetProcessById(p);        // To search by PID//
-                IntPtr h = p2.MainWindowHandle;
+                Process process = Process.GetProcessById(processID);        // To search by PID//
+                IntPtr handle = process.MainWindowHandle;
                 // minimize MicroStation
-                ShowWindow(h, 6);// SW_MINIMIZE//
+                ShowWindow(handle, 6);// SW_MINIMIZE//
             }
             catch
             {
@@ -225,16 +225,16 @@ namespace Project_Indexer
                         if (model.Type == 1)  // 1 for sheet models//
                         {
                             string strModelName = model.Name;
-                            var test2 = objModel.GetSheetDefinition(model);
-                            string strSheetName = test2.SheetName;
-                            string strSheetIndex = test2.SheetNumber.ToString();
+                            var sheetDefinition = objModel.GetSheetDefinition(model);
+                            string strSheetName = sheetDefinition.SheetName;
+                            string strSheetIndex = sheetDefinition.SheetNumber.ToString();
 
                             strReturn.Add(strModelName + "~" + strSheetName + "~" + strSheetIndex);
                         }
                     }
                     objModel.Close();
                 }
-                catch(Exception Ex)
+                catch
                 {
                     // "~~" marks a failed or unavailable read with the same three-field shape as a
                     // real entry; a failure mid-loop leaves earlier entries in place and the file

@@ -31,10 +31,10 @@ namespace Project_Indexer
             List<string> fileList = new List<string>();
 
             //checks the workbook can be scanned
-            bool workbookExists = checkExExcel(xlWorkBook);
+            bool isValidIndex = checkExExcel(xlWorkBook);
             // When the check fails the method returns null rather than an empty list, so callers
             // must test for null before iterating.
-            if (workbookExists)
+            if (isValidIndex)
             {
                 /// scans basemaps
                 //open worksheet and get last used row
